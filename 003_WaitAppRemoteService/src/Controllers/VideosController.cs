@@ -141,10 +141,10 @@ namespace WaitApp.Remote.Service.Controllers
             {
                 ViewData["VideoDir"] = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "ownCloud");
                 ViewData["SupportedExt"] = ".mp4";
-                var videoTableName = _context.Model.FindEntityType(typeof(Video)).SqlServer().TableName;
+                var videoTableName = _context.Model.FindEntityType(typeof(Video)).GetTableName();
                 try
                 {
-                    _context.Database.ExecuteSqlCommand($"TRUNCATE TABLE [{videoTableName}]");
+                    _context.Database.ExecuteSqlRaw($"TRUNCATE TABLE [{videoTableName}]");
                 }
                 catch (Exception ed)
                 {

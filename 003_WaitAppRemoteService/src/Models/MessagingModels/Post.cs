@@ -1,0 +1,6 @@
+namespace WaitApp.Remote.Service.Models.MessagingModels
+{
+    public class Post
+    {
+    }
+}
