@@ -23,13 +23,13 @@ namespace GardeZo
 				{ 
 					ICloneable cloneValue = (ICloneable)x.GetValue(this); 
 
-					fi[i].SetValue(o, cloneValue.Clone()); 
+					fi[i].SetValue(o, cloneValue?.Clone()); 
 				}
 				else
 				{ fi[i].SetValue(o, x.GetValue(this)); }
 
 				//Copy the collection
-				if (x.FieldType.GetInterface("IEnumerable", true) != null)
+				if (x.FieldType.GetInterface("IEnumerable", true) != null && x.GetValue(this) != null)
 				{
 					IEnumerable e		= (IEnumerable)x.GetValue(this);
 					Type collectionType = fi[i].FieldType.GetInterface("IList", true);
@@ -39,6 +39,8 @@ namespace GardeZo
 					if (collectionType != null)
 					{
 						IList list = (IList)fi[i].GetValue(o);
+						if (list == e)
+							fi[i].SetValue(o, list = (IList)Activator.CreateInstance(list.GetType(), e));
 						foreach (object item in e)
 						{
 							if (item.GetType().GetInterface("ICloneable", true) != null)

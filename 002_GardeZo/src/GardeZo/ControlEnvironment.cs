@@ -1395,7 +1395,7 @@ namespace GardeZo
 		public static void CloneProperties(object from, object to)
 		{
 			List<PropertyInfo> list = new List<PropertyInfo>(from.GetType().GetProperties());
-			List<PropertyInfo> list2 = new List<PropertyInfo>(from.GetType().GetProperties());
+			List<PropertyInfo> list2 = new List<PropertyInfo>(to.GetType().GetProperties());
 			foreach (PropertyInfo item in list)
 			{
 				try
@@ -1404,7 +1404,7 @@ namespace GardeZo
 					{
 						if (item.Name == item2.Name)
 						{
-							item.GetValue(item, null);
+							item2.SetValue(to, item.GetValue(from, null), null);
 						}
 					}
 				}
