@@ -344,10 +344,10 @@ namespace TM3SharedData
     }
     public static string[] GetRecTextAsLines(RichEditControl rec)
     {
-      // Every "go" in any letter case becomes a line break, even inside longer words. "category"
-      // becomes "cate" and "ry", so each piece is returned as its own line. Splitting on both CR
-      // and LF as separate characters leaves empty entries between the halves of each break.
-      string[] tempResult = RemoveComments(rec.Text).Replace(Environment.NewLine, " ").Replace("go", Environment.NewLine).Replace("Go", Environment.NewLine).Replace("gO", Environment.NewLine).Replace("GO", Environment.NewLine).Split(Environment.NewLine.ToCharArray(), StringSplitOptions.None);
+      // Every GO that stands as a word, in any letter case, becomes a line break, so each batch
+      // piece is returned as its own line; "category" stays whole. Splitting on both CR and LF as
+      // separate characters leaves empty entries between the halves of each break.
+      string[] tempResult = Regex.Replace(RemoveComments(rec.Text).Replace(Environment.NewLine, " "), @"\bgo\b", Environment.NewLine, RegexOptions.IgnoreCase).Split(Environment.NewLine.ToCharArray(), StringSplitOptions.None);
       string[] result = new string[tempResult.Length];
 
       for (int i = 0; i < tempResult.Length; i++)
@@ -563,7 +563,6 @@ namespace TM3SharedData
             // STA apartment state has to be requested before Start. TrySetApartmentState fails
             // quietly rather than throwing.
             TMQLThread = new Thread(ExecuteButtonThread);
-            // Sets the priority of the calling thread, not of TMQLThread.
             SetExecutionThreadPriority();
             TMQLThread.TrySetApartmentState(ApartmentState.STA);
             TMQLThread.IsBackground = true;
@@ -654,6 +653,43 @@ namespace TM3SharedData
           }
         }
       }
+    }
+    /// <summary>
+    /// With start true a run may begin: start and refresh are enabled and stop is disabled; with
+    /// start false a run is going and it is the reverse. The ribbon configuration, the listeners of
+    /// Buttons_Updated and the window title follow, marshalled onto the grid's thread.
+    /// </summary>
+    private void SetButtons(bool start)
+    {
+      if (gc != null && gc.InvokeRequired)
+      {
+        SetButtonsDelegate del = new SetButtonsDelegate(SetButtons);
+        gc.Invoke(del, new object[] { start });
+        return;
+      }
+
+      if (IsSQLVersion)
+      {
+        if (btnStart != null) ((BarItem)btnStart).Enabled = start;
+        if (btnRefresh != null) ((BarItem)btnRefresh).Enabled = start;
+        if (btnStop != null) ((BarItem)btnStop).Enabled = !start;
+      }
+      else
+      {
+        if (btnStart != null) ((Control)btnStart).Enabled = start;
+        if (btnRefresh != null) ((Control)btnRefresh).Enabled = start;
+        if (btnStop != null) ((Control)btnStop).Enabled = !start;
+      }
+
+      if (rbc != null)
+      {
+        rbc.playEnabled = start;
+        rbc.refreshEnabled = start;
+        rbc.stopEnabled = !start;
+      }
+
+      SetExecutingText(!start);
+      Buttons_Updated?.Invoke(this, EventArgs.Empty);
     }
     /// <summary>
     /// Adds " - Executing" to the form title, or removes it. Checking the suffix first keeps it
@@ -957,22 +993,22 @@ namespace TM3SharedData
       switch (tpPriority)
       {
         case ThreadPriority.Highest:
-          Thread.CurrentThread.Priority = ThreadPriority.Highest;
+          TMQLThread.Priority = ThreadPriority.Highest;
           break;
         case ThreadPriority.AboveNormal:
-          Thread.CurrentThread.Priority = ThreadPriority.AboveNormal;
+          TMQLThread.Priority = ThreadPriority.AboveNormal;
           break;
         case ThreadPriority.Normal:
-          Thread.CurrentThread.Priority = ThreadPriority.Normal;
+          TMQLThread.Priority = ThreadPriority.Normal;
           break;
         case ThreadPriority.BelowNormal:
-          Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
+          TMQLThread.Priority = ThreadPriority.BelowNormal;
           break;
         case ThreadPriority.Lowest:
-          Thread.CurrentThread.Priority = ThreadPriority.Lowest;
+          TMQLThread.Priority = ThreadPriority.Lowest;
           break;
         default:
-          Thread.CurrentThread.Priority = ThreadPriority.Normal;
+          TMQLThread.Priority = ThreadPriority.Normal;
           tpPriority = ThreadPriority.Normal;
           break;
       }

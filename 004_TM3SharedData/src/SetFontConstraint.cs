@@ -11,13 +11,15 @@ namespace TM3SharedData
         #region Public Static Methods
 
         /// <summary>
-        /// This method sets the default character font of the RichEditControl document to Consolas, size 10.
+        /// This method sets the default character font of the RichEditControl document to Consolas, size 10,
+        /// and sets it again on the whole document each time one is loaded.
         /// </summary>
         /// <param name="rec">The RichEditControl to apply the constraint on.</param>
         public static void Set(RichEditControl rec)
         {
+            rec.DocumentLoaded += rec_DocumentLoaded;
             // Sets only the document's default character properties, so text that carries its own
-            // explicit formatting keeps its font.
+            // explicit formatting keeps its font until a load applies the font to the whole document.
             var defaultCharacterProperties = rec.Document.DefaultCharacterProperties;
             defaultCharacterProperties.FontName = "Consolas";
             defaultCharacterProperties.FontSize = 10;

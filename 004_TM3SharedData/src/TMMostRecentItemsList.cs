@@ -91,18 +91,18 @@ namespace TM3SharedData
             {
                 // Case-insensitive, whitespace-trimmed match drops the earlier copy of the same
                 // value, so it moves to the top instead of appearing twice.
-                if (s.Trim().ToUpper() != Value.Trim().ToUpper())
+                if (s.Trim().ToUpper() == Value.Trim().ToUpper())
                 {
-                    rtbNew.AppendText("\r\n" + s.Trim());
+                    continue;
                 }
 
-                // Counts every line examined, including a dropped duplicate, so with the default
-                // of 10 at most 10 lines are written, and fewer when a duplicate was skipped.
-                newCount++;
-                if (newCount > intHistoryLength)
+                // Counts the lines written, so with the default of 10 at most 10 lines are kept.
+                if (newCount >= intHistoryLength)
                 {
                     break;
                 }
+                rtbNew.AppendText("\r\n" + s.Trim());
+                newCount++;
             }
             // Replaced with a fresh box so the next Update reloads from the file instead of seeing
             // stale lines.

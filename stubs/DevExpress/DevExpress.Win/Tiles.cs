@@ -98,8 +98,17 @@ namespace DevExpress.XtraEditors
         public bool AllowDrag { get; set; }
         public int MaxId { get; set; }
 
+        // The tiles are made when the control is, so that items set up after being added show as set.
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            ShowTiles();
+        }
+
         internal void ShowTiles()
         {
+            if (!Created)
+                return;
             Controls.Clear();
             foreach (TileGroup group in Groups)
                 foreach (TileItem item in group.Items)
