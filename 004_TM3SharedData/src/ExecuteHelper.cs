@@ -1047,7 +1047,9 @@ namespace TM3SharedData
       }
       catch (ThreadAbortException)
       {
-        //Do nothing when stopping
+        // A stop shows no error; the abort is raised again at the end of this block, so the buttons
+        // are set back here.
+        SetButtons(true);
       }
       catch (Exception ex)
       {

@@ -119,6 +119,20 @@ namespace TM3SharedData.Tests
         }
 
         [Fact]
+        public void Stop_AbortsTheRun_AndSetsTheButtonsBack()
+        {
+            Helper("SELECT Name FROM " + csv);
+            Assert.True(helper.Execute(true, ThreadPriority.Normal));
+            // The run waits for this thread to show its rows, and is stopped there.
+            Thread.Sleep(500);
+            helper.TMQLThread.Abort();
+
+            Assert.True(Dialogs.Pump(() => run.Enabled));
+            Assert.Equal("Query", form.Text);
+            Assert.False(stop.Enabled);
+        }
+
+        [Fact]
         public void Execute_ShowsParseErrorsAsRows()
         {
             Helper("SELEC Name FROM " + csv);

@@ -241,6 +241,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 return;
             foreach (PropertyDescriptor property in ListBindingHelper.GetListItemProperties(grid.DataSource))
                 Columns.Add(new GridColumn { FieldName = property.Name });
+            ApplyPreview();
         }
 
         /// <summary>Shows the columns in the grid as they are set: order, visibility, width, alignment, read-only.</summary>
