@@ -20,7 +20,7 @@ namespace GardeZo.Tests
     public class ControlEnvironmentTests
     {
         class Item : BaseObject { public string Name; }
-        class Holder : BaseObject { public List<Item> Items = new List<Item>(); public int[] Numbers; }
+        class Holder : BaseObject { public List<Item> Items = new List<Item>(); }
 
         [Fact]
         public void Clone_CopiesPublicFields_AsItComesAndWithClonedListItems()
