@@ -232,7 +232,8 @@ namespace GardeZo.Tests
             GridView view = (GridView)grid.DefaultView;
             ControlEnvironment environment = new ControlEnvironment { UserID = 900 + new Random().Next(99) };
             string folder = Path.Combine(Application.UserAppDataPath, "Layout", environment.UserID.ToString());
-            view.Columns["C"].Width = 80;
+            DataGridView shown = (DataGridView)grid.Controls[0];
+            shown.Columns["C"].Width = 80;
 
             Assert.True(environment.SaveGridLayout(grid));
             Assert.True(environment.SaveGridLayout("wide", grid));
@@ -244,6 +245,7 @@ namespace GardeZo.Tests
             Assert.True(environment.LoadGridLayout(grid));
             Assert.True(view.Columns["B"].Visible);
             Assert.Equal(80, view.Columns["C"].Width);
+            Assert.Equal(80, shown.Columns["C"].Width);
             Assert.Equal(0, view.Columns["A"].VisibleIndex);
 
             view.Columns["B"].Visible = false;
@@ -271,11 +273,13 @@ namespace GardeZo.Tests
         [Fact]
         public void GridRow_FoundAndSelectedByColumnValue()
         {
-            GridView view = (GridView)GridOnForm().DefaultView;
+            GridControl grid = GridOnForm();
+            GridView view = (GridView)grid.DefaultView;
 
             Assert.Equal(1, ControlEnvironment.GetRowHandleByColumnValue(view, "B", "b2"));
             ControlEnvironment.SelectRowHandleByColumnValue(view, "B", "b2");
             Assert.Equal("a2", view.GetFocusedDataRow()["A"]);
+            Assert.Equal(1, ((DataGridView)grid.Controls[0]).CurrentRow.Index);
 
             Assert.Equal(GridControl.InvalidRowHandle, ControlEnvironment.GetRowHandleByColumnValue(view, "B", "none"));
             ControlEnvironment.SelectRowHandleByColumnValue(view, "B", "none");

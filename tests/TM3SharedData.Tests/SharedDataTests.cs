@@ -104,6 +104,7 @@ namespace TM3SharedData.Tests
             Assert.Equal(((DataTable)grid.DataSource).Rows.Cast<DataRow>(), GridHelper.getDataRows(grid));
             view.FocusedRowHandle = 2;
             Assert.Equal("Cid", GridHelper.getFocusedRow(grid)["Name"]);
+            Assert.Equal(2, ((DataGridView)grid.Controls[0]).CurrentRow.Index);
             Assert.False(GridHelper.isFocusedRowNewRow(grid));
             view.FocusedRowHandle = GridControl.NewItemRowHandle;
             Assert.True(GridHelper.isFocusedRowNewRow(grid));

@@ -52,6 +52,7 @@ namespace DevExpress.XtraGrid
             set
             {
                 dataSource = value;
+                Grid.DataSource = null;
                 ((GridView)DefaultView).PopulateColumns();
                 Grid.DataSource = value;
             }
@@ -126,6 +127,13 @@ namespace DevExpress.XtraGrid.Views.Grid
                     focusedRowHandle = grid.Grid.CurrentCell.RowIndex;
             };
             grid.Grid.RowPostPaint += DrawPreview;
+            // A width set on screen (a drag, a best fit) is the column's width.
+            grid.Grid.ColumnWidthChanged += (s, e) =>
+            {
+                GridColumn column = Columns[e.Column.Name];
+                if (column != null)
+                    column.width = e.Column.Width;
+            };
         }
 
         public GridColumnCollection Columns { get; }
@@ -146,7 +154,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             set
             {
                 focusedRowHandle = value;
-                DataGridViewColumn first = grid.Grid.Columns.GetFirstColumn(DataGridViewElementStates.Visible);
+                DataGridViewColumn first = grid.Grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).FirstOrDefault();
                 if (value >= 0 && value < grid.Grid.Rows.Count && first != null)
                     grid.Grid.CurrentCell = grid.Grid.Rows[value].Cells[first.Index];
             }
