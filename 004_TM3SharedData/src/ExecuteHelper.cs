@@ -1016,8 +1016,8 @@ namespace TM3SharedData
     #endregion
     /// <summary>
     /// Runs on TMQLThread. A normal SELECT reads the first ReadChunkSize rows and keeps going to
-    /// count the rest. A view refresh reads To - From rows starting at From. For example, From 1
-    /// and To 10000 reads 9999 rows from offset 1.
+    /// count the rest. A view refresh reads rows From to To, counted from 1. For example, From 1
+    /// and To 10000 reads the first 10000 rows.
     /// </summary>
     private void ExecuteButtonThread()
     {
@@ -1032,7 +1032,7 @@ namespace TM3SharedData
 
           if (ViewRefresh)
           {
-            TMQLExec.PartialReadCount = To - From;
+            TMQLExec.PartialReadCount = To - From + 1;
             TMQLExec.PartialReadOffset = From;
           }
           else

@@ -32,7 +32,7 @@ namespace EXNPFileProcessingFoundation
         public bool PartialReadContinue;
         /// <summary>Rows to store; 0 or less stores every row.</summary>
         public int PartialReadCount;
-        /// <summary>Valid data rows to skip before storing; 0 is the first row after the header.</summary>
+        /// <summary>The first valid data row to store, counted from 1 (the first row after the header); 0 is also the first.</summary>
         public int PartialReadOffset;
 
         public TMQLStatistics Statistics = new TMQLStatistics();
@@ -58,7 +58,8 @@ namespace EXNPFileProcessingFoundation
             foreach (int i in cmd.ColumnIndexes)
                 table.Columns.Add(cmd.Header[i], typeof(string));
 
-            long end = PartialReadCount > 0 ? (long)PartialReadOffset + PartialReadCount : long.MaxValue;
+            long skip = Math.Max(PartialReadOffset - 1, 0);
+            long end = PartialReadCount > 0 ? skip + PartialReadCount : long.MaxValue;
             try
             {
                 using (var sr = new StreamReader(statement.Connection.ConnectionString))
@@ -77,7 +78,7 @@ namespace EXNPFileProcessingFoundation
                             Statistics.LinesInvalid++;
                             continue;
                         }
-                        if (valid >= PartialReadOffset && valid < end)
+                        if (valid >= skip && valid < end)
                         {
                             DataRow row = table.NewRow();
                             for (int k = 0; k < cmd.ColumnIndexes.Count; k++)

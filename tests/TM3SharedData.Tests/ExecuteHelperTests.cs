@@ -111,11 +111,16 @@ namespace TM3SharedData.Tests
             Helper("select top 2 * from \"" + csv + "\"");
             Assert.Equal(new[] { "N0", "N1" }, Run().Rows.Cast<DataRow>().Select(r => r["Name"]));
 
-            // A view refresh reads To - From rows from the From'th row on.
+            // A view refresh reads rows From to To, the first data row being row 1.
             Helper("SELECT Name FROM " + csv);
             from.EditValue = 5;
             to.EditValue = 8;
-            Assert.Equal(new[] { "N5", "N6", "N7" }, Run(true).Rows.Cast<DataRow>().Select(r => r["Name"]));
+            Assert.Equal(new[] { "N4", "N5", "N6", "N7" }, Run(true).Rows.Cast<DataRow>().Select(r => r["Name"]));
+            from.EditValue = 1;
+            to.EditValue = 3000;
+            DataTable all = Run(true);
+            Assert.Equal(3000, all.Rows.Count);
+            Assert.Equal("N0", all.Rows[0]["Name"]);
         }
 
         [Fact]
