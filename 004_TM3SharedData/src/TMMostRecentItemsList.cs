@@ -90,8 +90,8 @@ namespace TM3SharedData
             foreach (string s in rtbHistory.Lines)
             {
                 // Case-insensitive, whitespace-trimmed match drops the earlier copy of the same
-                // value, so it moves to the top instead of appearing twice.
-                if (s.Trim().ToUpper() == Value.Trim().ToUpper())
+                // value, so it moves to the top instead of appearing twice; empty lines are dropped.
+                if (s.Trim().ToUpper() == Value.Trim().ToUpper() || s.Trim().Length == 0)
                 {
                     continue;
                 }

@@ -68,7 +68,8 @@ namespace TM3SharedData.Tests
         // Mono's RichTextBox reads an RTF file's last paragraph mark as one more, empty line.
         private static string[] Items(System.Collections.Generic.IEnumerable<string> lines)
         {
-            return lines.Where(line => line != "").ToArray();
+            string[] items = lines.ToArray();
+            return items.Length > 0 && items[items.Length - 1] == "" ? items.Take(items.Length - 1).ToArray() : items;
         }
 
         [Fact]
@@ -84,6 +85,12 @@ namespace TM3SharedData.Tests
             Assert.Equal(new[] { "SELECT D", "select c", "select b" }, Items(recent.Retrieve().Lines));
             recent.Update("select b");
             Assert.Equal(new[] { "select b", "SELECT D", "select c" }, Items(recent.GetaAllData(path).Rows.Cast<DataRow>().Select(r => (string)r["Name"])));
+
+            // Room for more items than there are: only the items come back.
+            recent = new TMMostRecentItemsList();
+            foreach (string query in new[] { "one", "two", "three" })
+                recent.Update(Path.Combine(folder, "roomy.rtf"), query);
+            Assert.Equal(new[] { "three", "two", "one" }, Items(recent.GetaAllData().Rows.Cast<DataRow>().Select(r => (string)r["Name"])));
         }
 
         private static GridControl Grid()
