@@ -334,12 +334,8 @@ namespace TM3SharedData
                 // row has been written.
                 while ((nextBytes != 0) && (fileCounter < dtFiles.Rows.Count))
                 { 
-                    // nextBytes starts at -1, so the first pass adds nothing to ProcessedBytes and
-                    // the loop does not stop before the first read.
-                    if (nextBytes > 0)
-                    {
-                        lngProcessedBytes = lngProcessedBytes + nextBytes;
-                    }
+                    // nextBytes starts at -1, so the loop does not stop before the first read.
+                    // ProcessedBytes counts the bytes as they are written.
                     // The previous part is complete, so the next row's file is opened and its
                     // buffer is sized for that part.
                     if (readFile == true)
@@ -366,6 +362,7 @@ namespace TM3SharedData
                         nextBytes = sr.Read(lsBytes, 0, count);
                     }
                     stwr.Write(lsBytes, 0, nextBytes);
+                    lngProcessedBytes = lngProcessedBytes + nextBytes;
                     currentPosition = currentPosition + nextBytes;
                     // When a whole buffer would overrun the current part, only the remaining bytes
                     // are read into a smaller buffer, so each part gets exactly NoBytes bytes.
@@ -378,6 +375,7 @@ namespace TM3SharedData
                             lsBytes = new byte[count];
                             nextBytes = sr.Read(lsBytes, 0, count);
                             stwr.Write(lsBytes, 0, nextBytes);
+                            lngProcessedBytes = lngProcessedBytes + nextBytes;
                         }
                         readFile = true;
                         fileCounter = fileCounter + 1; 
