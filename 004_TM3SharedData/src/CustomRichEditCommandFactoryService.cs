@@ -102,9 +102,9 @@ namespace TM3SharedData
                         }
                         else
                         {
-                            // This switch is case-sensitive, so an upper-case extension such as
-                            // ".RTF" matches no case, and an extension with no case loads nothing.
-                            switch (fi.Extension)
+                            // This switch also compares without case; an extension with no case
+                            // loads nothing.
+                            switch (fi.Extension.ToLower())
                             {
                                 case ".htm":
                                     {

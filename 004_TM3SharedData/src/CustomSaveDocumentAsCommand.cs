@@ -55,7 +55,7 @@ namespace TM3SharedData
                         FileInfo fi = new System.IO.FileInfo(sfd.FileName);
                         // The tool's own file types are written as plain text. No switch case
                         // below matches them, so they are saved once only.
-                        if (fi.Extension == ".tmq" || fi.Extension == ".tmb")
+                        if (fi.Extension.ToLower() == ".tmq" || fi.Extension.ToLower() == ".tmb")
                         {
                             rec.SaveDocument(sfd.FileName, DevExpress.XtraRichEdit.DocumentFormat.PlainText);
                             // Modified is cleared only after SaveDocument returns. If the write
@@ -63,10 +63,9 @@ namespace TM3SharedData
                             // changed.
                             rec.Modified = false;
                         }
-                        // Extensions are compared exactly as they appear in the name. An extension
-                        // that matches no case, including any typed in upper case, writes nothing
-                        // here and leaves Modified as it was.
-                        switch (fi.Extension)
+                        // Extensions are compared without case. An extension that matches no
+                        // case writes nothing here and leaves Modified as it was.
+                        switch (fi.Extension.ToLower())
                         {
                             case ".htm":
                                 {

@@ -100,10 +100,10 @@ namespace TM3SharedData.Tests
         public void SaveAsAndOpen_UseTheFormatOfTheExtension()
         {
             rec.Text = "select Name from people.csv";
-            string[] heads = { "tmb:select", "txt:select", "rtf:{\\rtf", "doc:{\\rtf", "htm:<", "html:<", "mht:MIME", "xml:<?xml", "docx:PK", "odt:PK" };
+            string[] heads = { "TMQ:select", "RTF:{\\rtf", "tmb:select", "txt:select", "rtf:{\\rtf", "doc:{\\rtf", "htm:<", "html:<", "mht:MIME", "xml:<?xml", "docx:PK", "odt:PK" };
             foreach (string head in heads)
             {
-                string extension = head.Split(':')[0], path = Path_("saved." + extension);
+                string extension = head.Split(':')[0], path = Path_((extension == extension.ToUpper() ? "upper." : "saved.") + extension);
                 Dialogs.Answering(path, () => rec.CreateCommand(RichEditCommandId.FileSaveAs).Execute());
                 Assert.StartsWith(head.Substring(extension.Length + 1), Head(path, 10));
 
