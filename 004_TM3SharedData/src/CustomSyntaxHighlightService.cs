@@ -285,9 +285,12 @@ namespace TM3SharedData
 
         Thread t;
         Thread tw;
+        bool twPending;
+        readonly object twLock = new object();
         /// <summary>
-        /// At most one waiter thread exists at a time. Calls made while it is alive are dropped, so
-        /// rapid typing does not queue extra passes.
+        /// At most one waiter thread exists at a time. Calls made while it is alive are remembered
+        /// as one, and it runs one more pass for them when its pass ends, so rapid typing does not
+        /// queue extra passes and the last change is still coloured.
         /// </summary>
         public void Execute()
         {
@@ -297,17 +300,39 @@ namespace TM3SharedData
                 {
                     return;
                 }
-                if (tw != null && tw.IsAlive)
+                lock (twLock)
                 {
-                    return;
+                    if (tw != null && tw.IsAlive)
+                    {
+                        twPending = true;
+                        return;
+                    }
+                    tw = new Thread(ExecutePasses);
+                    tw.IsBackground = true;
+                    tw.TrySetApartmentState(ApartmentState.MTA);
+                    tw.Start();
                 }
-                tw = new Thread(ExecuteW);
-                tw.IsBackground = true;
-                tw.TrySetApartmentState(ApartmentState.MTA);
-                tw.Start();
             }
             catch
             {
+            }
+        }
+
+        private void ExecutePasses()
+        {
+            bool again = true;
+            while (again)
+            {
+                ExecuteW();
+                lock (twLock)
+                {
+                    again = twPending;
+                    twPending = false;
+                    if (!again)
+                    {
+                        tw = null;
+                    }
+                }
             }
         }
 
