@@ -3137,7 +3137,7 @@ namespace GardeZo
 					{
 						if (tblUserPermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RegUserID") == intUserID) != null)
 						{
-							if (tblUserPermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RegUserID") == intUserID && y.Field<int>("RoleID") == intRoleID2 && y.Field<int>("ResourceID") == resourceID && y.Field<int>("PreferenceID") == x.Field<int>("RowID")).Field<int?>("RowID").HasValue)
+							if (tblUserPermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RegUserID") == intUserID && y.Field<int>("RoleID") == intRoleID2 && y.Field<int>("ResourceID") == resourceID && y.Field<int>("PreferenceID") == x.Field<int>("RowID"))?.Field<int?>("RowID").HasValue == true)
 							{
 								lista.Add(x.Field<string>("Name"));
 							}
