@@ -20,7 +20,7 @@ namespace GardeZo.Tests
     public class ControlEnvironmentTests
     {
         class Item : BaseObject { public string Name; }
-        class Holder : BaseObject { public List<Item> Items = new List<Item>(); }
+        class Holder : BaseObject { public System.Collections.ObjectModel.Collection<Item> Items = new System.Collections.ObjectModel.Collection<Item>(); }
 
         [Fact]
         public void Clone_CopiesPublicFields_AsItComesAndWithClonedListItems()
@@ -46,6 +46,7 @@ namespace GardeZo.Tests
             Assert.Equal("first", clone.Items[0].Name);
             Assert.NotSame(first, clone.Items[0]);
             Assert.Same(first, holder.Items[0]);
+            Assert.NotSame(holder.Items, clone.Items);
         }
 
         [Fact]

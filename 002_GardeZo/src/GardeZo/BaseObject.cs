@@ -40,7 +40,11 @@ namespace GardeZo
 					{
 						IList list = (IList)fi[i].GetValue(o);
 						if (list == e)
-							fi[i].SetValue(o, list = (IList)Activator.CreateInstance(list.GetType(), e));
+						{
+							fi[i].SetValue(o, list = (IList)Activator.CreateInstance(list.GetType()));
+							foreach (object item in e)
+								list.Add(item);
+						}
 						foreach (object item in e)
 						{
 							if (item.GetType().GetInterface("ICloneable", true) != null)
