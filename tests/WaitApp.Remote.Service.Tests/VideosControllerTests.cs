@@ -86,6 +86,7 @@ namespace WaitApp.Remote.Service.Tests
                 ("Title", "Intro (long cut)"), ("Path", intro.Path), ("Duration", "00:03:20"));
             Assert.Equal(HttpStatusCode.Redirect, edited.StatusCode);
             Assert.Equal(TimeSpan.FromSeconds(200), Find("Intro (long cut)").Duration);
+            Assert.Equal(image, Find("Intro (long cut)").Image);
             Assert.Contains("Intro (long cut)", await _client.GetStringAsync("/Videos/Details/" + intro.ID));
 
         }
@@ -96,6 +97,8 @@ namespace WaitApp.Remote.Service.Tests
             foreach (var t in new[] { "A", "B", "C" }) await Create(t, "/videos/" + t + ".mp4");
             var a = Find("A");
             Assert.Equal(HttpStatusCode.OK, (await _client.GetAsync("/Videos/Delete/" + a.ID)).StatusCode);
+            Assert.Equal(3, Videos().Count);
+            Assert.Equal(HttpStatusCode.Redirect, (await PostForm("/Videos/Delete/" + a.ID, await Token("/Videos/Delete/" + a.ID))).StatusCode);
 
             var confirmed = await PostForm("/Videos/Delete/" + Find("B").ID, await Token("/"));
             Assert.Equal(HttpStatusCode.Redirect, confirmed.StatusCode);
@@ -117,7 +120,9 @@ namespace WaitApp.Remote.Service.Tests
             Assert.Equal(HttpStatusCode.OK, (await _client.GetAsync("/Videos/DeleteMissingVideos")).StatusCode);
             Assert.Equal("Here", Assert.Single(Videos()).Title);
 
-            Assert.Equal(HttpStatusCode.Redirect, (await _client.GetAsync("/Videos/Clear")).StatusCode);
+            await _client.GetAsync("/Videos/Clear");
+            Assert.Single(Videos());
+            Assert.Equal(HttpStatusCode.Redirect, (await PostForm("/Videos/Clear", await Token("/"))).StatusCode);
             Assert.Empty(Videos());
         }
 

@@ -201,6 +201,7 @@ namespace WaitApp.Remote.Service.Controllers
                 {
 
                     _context.Update(video);
+                    _context.Entry(video).Property(v => v.Image).IsModified = false;
                     await _context.SaveChangesAsync();
                 }
                 catch (DbUpdateConcurrencyException)
@@ -219,6 +220,8 @@ namespace WaitApp.Remote.Service.Controllers
             return View(video);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> Clear()
         {
             if (ModelState.IsValid)
@@ -237,11 +240,7 @@ namespace WaitApp.Remote.Service.Controllers
 
             if (video == null) return NotFound();
 
-            _context.Video.Remove(video);
-
-            await _context.SaveChangesAsync();
-
-            return Ok();
+            return View(video);
         }
 
         public async Task<IActionResult> DeletePath(string path)
@@ -277,6 +276,7 @@ namespace WaitApp.Remote.Service.Controllers
         {
 
             var video = await _context.Video.SingleOrDefaultAsync(m => m.ID == id);
+            if (video == null) return NotFound();
 
             _context.Video.Remove(video);
 
@@ -313,7 +313,7 @@ namespace WaitApp.Remote.Service.Controllers
             }
             catch (Exception ex)
             {
-                
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return Ok();
