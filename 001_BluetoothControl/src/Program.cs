@@ -29,9 +29,10 @@ namespace BluetoothControl
                 var bluetoothService = new ServiceController("bthserv");
                 if (bluetoothService.Status != ServiceControllerStatus.Running)
                 {
-                    // Start only issues the request and does not wait for Running, so radio
-                    // enumeration may still see no Bluetooth radio.
+                    // Start only issues the request: wait for Running, so radio enumeration
+                    // sees the Bluetooth radio.
                     bluetoothService.Start();
+                    bluetoothService.WaitForStatus(ServiceControllerStatus.Running);
                 }
 
                 var access = await Radio.RequestAccessAsync(); 
@@ -59,6 +60,7 @@ namespace BluetoothControl
             }
             catch (Exception ex)
             {
+                Console.Error.WriteLine(ex.Message);
             }
 
             return false;

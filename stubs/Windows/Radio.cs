@@ -1,5 +1,6 @@
 // Stands in for Windows' radio API (Windows.Devices.Radios): the device's radios and the access answer
 // are lines of the state file (see StateFile.cs); SetStateAsync writes the radio's new state back.
+// A Bluetooth radio is found only while the Bluetooth service (bthserv) is Running.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,7 +36,8 @@ namespace Windows.Devices.Radios
             {
                 var v = e.Value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 return new Radio(e.Key["radio ".Length..], Enum.Parse<RadioKind>(v[0]), Enum.Parse<RadioState>(v[1]));
-            }).ToList());
+            }).Where(r => r.Kind != RadioKind.Bluetooth
+                || new System.ServiceProcess.ServiceController("bthserv").Status == System.ServiceProcess.ServiceControllerStatus.Running).ToList());
 
         public async Task<RadioAccessStatus> SetStateAsync(RadioState value)
         {

@@ -3,6 +3,7 @@
 // One key=value a line; other lines (e.g. # comments) are ignored and kept:
 //   access=<RadioAccessStatus>                  what Radio.RequestAccessAsync answers, e.g. access=Allowed
 //   service <name>=<ServiceControllerStatus>    e.g. service bthserv=Stopped
+//                                               or, while it starts, StartPending <UTC time it is Running>
 //   radio <name>=<RadioKind> <RadioState>       e.g. radio Bluetooth=Bluetooth Off
 // Radio.SetStateAsync and ServiceController.Start write their change back to the file.
 using System;
@@ -21,10 +22,7 @@ namespace Windows
             {
                 var path = Environment.GetEnvironmentVariable(Variable);
                 if (string.IsNullOrEmpty(path))
-                {
-                    Console.Error.WriteLine($"{Variable} is not set: set it to a state file (a sample is stubs/Windows/state.txt).");
-                    throw new InvalidOperationException($"{Variable} is not set.");
-                }
+                    throw new InvalidOperationException($"{Variable} is not set: set it to a state file (a sample is stubs/Windows/state.txt).");
                 return path;
             }
         }
