@@ -102,8 +102,8 @@ namespace TM3SharedData
                         }
                         else
                         {
-                            // This switch also compares without case; an extension with no case
-                            // loads nothing.
+                            // This switch also compares without case; any other extension, as the
+                            // all-files filter gives, loads as plain text.
                             switch (fi.Extension.ToLower())
                             {
                                 case ".htm":
@@ -147,6 +147,7 @@ namespace TM3SharedData
                                         break;
                                     }
                                 case ".txt":
+                                default:
                                     {
                                         rec.LoadDocument(fi.FullName, DevExpress.XtraRichEdit.DocumentFormat.PlainText);
                                         break;

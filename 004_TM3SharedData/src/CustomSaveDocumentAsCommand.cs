@@ -53,8 +53,8 @@ namespace TM3SharedData
                     if (sfd.ShowDialog() == DialogResult.OK)
                     {
                         FileInfo fi = new System.IO.FileInfo(sfd.FileName);
-                        // The tool's own file types are written as plain text. No switch case
-                        // below matches them, so they are saved once only.
+                        // The tool's own file types are written as plain text. The switch below is
+                        // skipped for them, so they are saved once only.
                         if (fi.Extension.ToLower() == ".tmq" || fi.Extension.ToLower() == ".tmb")
                         {
                             rec.SaveDocument(sfd.FileName, DevExpress.XtraRichEdit.DocumentFormat.PlainText);
@@ -63,9 +63,9 @@ namespace TM3SharedData
                             // changed.
                             rec.Modified = false;
                         }
-                        // Extensions are compared without case. An extension that matches no
-                        // case writes nothing here and leaves Modified as it was.
-                        switch (fi.Extension.ToLower())
+                        // Extensions are compared without case. Any other extension, as the
+                        // all-files filter allows, is written as plain text.
+                        else switch (fi.Extension.ToLower())
                         {
                             case ".htm":
                                 {
@@ -116,6 +116,7 @@ namespace TM3SharedData
                                     break;
                                 }
                             case ".txt":
+                            default:
                                 {
                                     rec.SaveDocument(fi.FullName, DevExpress.XtraRichEdit.DocumentFormat.PlainText);
                                     rec.Modified = false;

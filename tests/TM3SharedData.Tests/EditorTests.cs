@@ -100,7 +100,7 @@ namespace TM3SharedData.Tests
         public void SaveAsAndOpen_UseTheFormatOfTheExtension()
         {
             rec.Text = "select Name from people.csv";
-            string[] heads = { "TMQ:select", "RTF:{\\rtf", "tmb:select", "txt:select", "rtf:{\\rtf", "doc:{\\rtf", "htm:<", "html:<", "mht:MIME", "xml:<?xml", "docx:PK", "odt:PK" };
+            string[] heads = { "TMQ:select", "RTF:{\\rtf", "tmb:select", "txt:select", "rtf:{\\rtf", "doc:{\\rtf", "htm:<", "html:<", "mht:MIME", "xml:<?xml", "docx:PK", "odt:PK", "sql:select" };
             foreach (string head in heads)
             {
                 string extension = head.Split(':')[0], path = Path_((extension == extension.ToUpper() ? "upper." : "saved.") + extension);
