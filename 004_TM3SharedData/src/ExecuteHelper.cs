@@ -532,11 +532,11 @@ namespace TM3SharedData
               ReadChunkSize = AdjustReadChuckSize(TMQLStatement);
             }
 
-            if (IsSQLVersion)
+            // The basic constructors set no spin editors, so From and To keep their values.
+            if (IsSQLVersion && spinFrom != null && spinTo != null)
             {
               // A null or zero From defaults to 1, and a null or zero To defaults to
-              // ReadChunkSize. Both spin editors must exist here, because the cast and Convert run
-              // without a null check.
+              // ReadChunkSize.
               if (((BarEditItem)spinFrom).EditValue == null || Convert.ToInt32(((BarEditItem)spinFrom).EditValue) == 0)
                 ((BarEditItem)spinFrom).EditValue = 1;
 
@@ -547,7 +547,7 @@ namespace TM3SharedData
               To = Convert.ToInt32(((BarEditItem)spinTo).EditValue);
               From = Convert.ToInt32(((BarEditItem)spinFrom).EditValue);
             }
-            else
+            else if (!IsSQLVersion && spinFrom != null && spinTo != null)
             {
               if (((SpinEdit)spinFrom).EditValue == null || Convert.ToInt32(((SpinEdit)spinFrom).EditValue) == 0)
                 ((SpinEdit)spinFrom).EditValue = 1;
@@ -1061,6 +1061,7 @@ namespace TM3SharedData
           return;
         }
 
+        TMQLStatement.CommandParsed.AddStructuredError((int)ErrorType.Structured_Error, "Execute", "Query", -1, -1, "TC00001", "Query Execution Failed." + ex.Message);
         LoadAndDisplayErrors();
       }
 
@@ -1096,7 +1097,7 @@ namespace TM3SharedData
         {
           case "SELECT":
 
-            if (!ViewRefresh)
+            if (!ViewRefresh && spinFrom != null && spinTo != null)
             {
               if (!IsSQLVersion)
               {

@@ -108,7 +108,8 @@ namespace TM3SharedData.Tests
         [Fact]
         public void Execute_TopAndViewRefresh_ReadTheirRows()
         {
-            Helper("select top 2 * from \"" + csv + "\"");
+            // The basic constructor has no From and To editors.
+            Join(new ExecuteHelper("select top 2 * from \"" + csv + "\"", progress, results, grid, Path.GetTempPath(), stop, run, statistics, refresh));
             Assert.Equal(new[] { "N0", "N1" }, Run().Rows.Cast<DataRow>().Select(r => r["Name"]));
 
             // A view refresh reads rows From to To, the first data row being row 1.
@@ -149,6 +150,12 @@ namespace TM3SharedData.Tests
             Helper("SELECT Name FROM /no/such.csv");
             error = Run().Rows[0];
             Assert.Equal(new object[] { "TP0007", 17 }, new[] { error["Code"], error["Column"] });
+
+            // A failure while the query runs is shown with its message.
+            Helper("SELECT Name, Name FROM " + csv);
+            error = Run().Rows[0];
+            Assert.Equal("TC00001", error["Code"]);
+            Assert.Contains("Name", (string)error["Description"]);
             Assert.Equal("Query", form.Text);
         }
 
