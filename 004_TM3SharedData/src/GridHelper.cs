@@ -31,10 +31,10 @@ namespace TM3SharedData
                 return null;
             }
 
-            for ( int i = 0 ; i < gridView.RowCount ; ++i )
+            for ( int i = 0 ; i < gridView.DataRowCount ; ++i )
             {
-                // Visible row indexes run from zero, so group rows are the main thing skipped
-                // here; the special handles are negative and never match a loop index.
+                // Data row handles run from zero to DataRowCount - 1, grouped or not; group rows
+                // and the special handles are negative and never match a loop index.
                 if ( !gridView.IsGroupRow( i ) &&
                      !gridView.IsFilterRow( i ) &&
                      GridControl.NewItemRowHandle != i &&

@@ -142,6 +142,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public int RowCount { get { return grid.Rows.Count; } }
 
+        /// <summary>The data rows, whose handles run from 0; this grid does not group or filter, so it equals RowCount.</summary>
+        public int DataRowCount { get { return grid.Rows.Count; } }
+
         public string PreviewFieldName
         {
             get { return previewFieldName; }
