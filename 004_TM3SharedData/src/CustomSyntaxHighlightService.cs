@@ -275,6 +275,7 @@ namespace TM3SharedData
                 if (m != null)
                 {
                     m.ReleaseMutex();
+                    m.Dispose();
                 }
 
             }

@@ -22,8 +22,8 @@ namespace TM3SharedData
         private int intHistoryLength = 10;
 
         /// <summary>
-        /// Holds the file contents between calls; Update replaces it with an empty box after each
-        /// multi-line save.
+        /// Holds the file contents between calls; Update empties it after the first-entry save and
+        /// replaces it with an empty box after each multi-line save.
         /// </summary>
         private RichTextBox rtbHistory = new RichTextBox();
 
@@ -79,6 +79,7 @@ namespace TM3SharedData
             {
                 rtbHistory.AppendText(Value.Trim());
                 rtbHistory.SaveFile(strFileName);
+                rtbHistory.Clear();
                 return;
             }
 
@@ -179,6 +180,7 @@ namespace TM3SharedData
 
                 dtResult.Rows.Add(myRow);
             }
+            rtbNew.Dispose();
         }
 
         private void CreateTable() // adds the Name column to the DataTable
