@@ -94,6 +94,16 @@ namespace GardeZo.Tests
 
             AdminConsoleCE console = new AdminConsoleCE { ServerName = "srv", DatabaseName = "db", UserName = "u", Password = "p" };
             Assert.Equal("Data Source=srv;Initial Catalog=db;User ID=u;Password=p;Connect Timeout=15", console.ConnString);
+
+            // A semicolon in the login's user name or password stays inside its value.
+            sql.UserName = console.UserName = "u;Data Source=other";
+            sql.Password = console.Password = "p;Encrypt=False";
+            foreach (string text in new[] { sql.ConnectionString, sql.ExternalConnectionStringQuick, console.ConnString })
+            {
+                System.Data.Common.DbConnectionStringBuilder parsed = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = text };
+                Assert.Equal("u;Data Source=other", parsed["User ID"]);
+                Assert.Equal("p;Encrypt=False", parsed["Password"]);
+            }
             console.LoginAuthenticationType = ControlEnvironment.AuthenticationType.Windows;
             Assert.Equal("Data Source=srv;Initial Catalog=db;integrated security=SSPI;persist security info=False;Trusted_Connection=Yes;Connect Timeout=15", console.ConnString);
         }

@@ -161,7 +161,7 @@ namespace GardeZo
                 string strConn = "Data Source=" + ServerName + ";Initial Catalog=" + DatabaseName;
 
                 if (LoginAuthenticationType == ControlEnvironment.AuthenticationType.SQLServer)
-                    strConn = strConn + ";User ID=" + UserName + ";Password=" + Password;
+                    strConn = strConn + ";" + new SqlConnectionStringBuilder { UserID = UserName, Password = Password }.ConnectionString;
                 else
                     strConn += ";integrated security=SSPI;persist security info=False;Trusted_Connection=Yes";
 
@@ -629,7 +629,7 @@ namespace GardeZo
                 string strConn = "Data Source=" + ServerName + ";Initial Catalog=" + GetSetupSystemValue("ExternalDB", "");
 
                 if (LoginAuthenticationType == ControlEnvironment.AuthenticationType.SQLServer)
-                    strConn = strConn + ";User ID=" + UserName + ";Password=" + Password;
+                    strConn = strConn + ";" + new SqlConnectionStringBuilder { UserID = UserName, Password = Password }.ConnectionString;
                 else
                     strConn += ";integrated security=SSPI;persist security info=False;Trusted_Connection=Yes";
 

@@ -725,7 +725,7 @@ namespace GardeZo
 					_connString = "Data Source=" + strServerName + ";Initial Catalog=" + strDatabaseName;
 					if (atAuth == AuthenticationType.SQLServer)
 					{
-						_connString = _connString + ";User ID=" + strUserName + ";Password=" + strPassword;
+						_connString = _connString + ";" + new SqlConnectionStringBuilder { UserID = strUserName, Password = strPassword }.ConnectionString;
 					}
 					else
 					{
@@ -735,7 +735,7 @@ namespace GardeZo
 				}
 				else
 				{
-					_connString = "Server=tcp:" + strServerName + ",1433;Database=" + strDatabaseName + ";User ID=" + strUserName + "@" + GetServerNameHelper(strServerName) + ";Password=" + strPassword + ";Trusted_Connection=False;Encrypt=True;Connection Timeout=30;MultipleActiveResultSets=True;Asynchronous Processing=true";
+					_connString = "Server=tcp:" + strServerName + ",1433;Database=" + strDatabaseName + ";" + new SqlConnectionStringBuilder { UserID = strUserName + "@" + GetServerNameHelper(strServerName), Password = strPassword }.ConnectionString + ";Trusted_Connection=False;Encrypt=True;Connection Timeout=30;MultipleActiveResultSets=True;Asynchronous Processing=true";
 				}
 				return _connString;
 			}
@@ -823,7 +823,7 @@ namespace GardeZo
 					text = "Data Source=" + ExternalServerName + ";Initial Catalog=" + ExternalDatabaseName;
 					if (atAuth == AuthenticationType.SQLServer)
 					{
-						text = text + ";User ID=" + strUserName + ";Password=" + strPassword;
+						text = text + ";" + new SqlConnectionStringBuilder { UserID = strUserName, Password = strPassword }.ConnectionString;
 					}
 					else
 					{
@@ -833,7 +833,7 @@ namespace GardeZo
 				}
 				else
 				{
-					text = "Server=tcp:" + ExternalServerName + ",1433;Database=" + ExternalDatabaseName + ";User ID=" + strUserName + "@" + ExternalServerName.Substring(0, ExternalServerName.IndexOf('.')) + ";Password=" + strPassword + ";Trusted_Connection=False;Encrypt=True;MultipleActiveResultSets=True;Asynchronous Processing=true;Connection Timeout=30;";
+					text = "Server=tcp:" + ExternalServerName + ",1433;Database=" + ExternalDatabaseName + ";" + new SqlConnectionStringBuilder { UserID = strUserName + "@" + ExternalServerName.Substring(0, ExternalServerName.IndexOf('.')), Password = strPassword }.ConnectionString + ";Trusted_Connection=False;Encrypt=True;MultipleActiveResultSets=True;Asynchronous Processing=true;Connection Timeout=30;";
 				}
 				return text;
 			}
@@ -849,7 +849,7 @@ namespace GardeZo
 					text = "Data Source=" + ExternalServerName + ";Initial Catalog=" + ExternalDatabaseName;
 					if (atAuth == AuthenticationType.SQLServer)
 					{
-						text = text + ";User ID=" + strUserName + ";Password=" + strPassword;
+						text = text + ";" + new SqlConnectionStringBuilder { UserID = strUserName, Password = strPassword }.ConnectionString;
 					}
 					else
 					{
@@ -859,7 +859,7 @@ namespace GardeZo
 				}
 				else
 				{
-					text = "Server=tcp:" + ExternalServerName + ",1433;Database=" + ExternalDatabaseName + ";User ID=" + strUserName + "@" + ExternalServerName.Substring(0, ExternalServerName.IndexOf('.')) + ";Password=" + strPassword + ";Trusted_Connection=False;Encrypt=True;MultipleActiveResultSets=True;Asynchronous Processing=true;Connection Timeout=30;";
+					text = "Server=tcp:" + ExternalServerName + ",1433;Database=" + ExternalDatabaseName + ";" + new SqlConnectionStringBuilder { UserID = strUserName + "@" + ExternalServerName.Substring(0, ExternalServerName.IndexOf('.')), Password = strPassword }.ConnectionString + ";Trusted_Connection=False;Encrypt=True;MultipleActiveResultSets=True;Asynchronous Processing=true;Connection Timeout=30;";
 				}
 				return text;
 			}
@@ -951,7 +951,7 @@ namespace GardeZo
 				text = "Data Source=" + ExternalServerName + ";Initial Catalog=" + ExternalDatabaseName;
 				if (atAuth == AuthenticationType.SQLServer)
 				{
-					text = text + ";User ID=" + strUserName + ";Password=" + strPassword;
+					text = text + ";" + new SqlConnectionStringBuilder { UserID = strUserName, Password = strPassword }.ConnectionString;
 				}
 				else
 				{
@@ -961,7 +961,7 @@ namespace GardeZo
 			}
 			else
 			{
-				text = "Server=tcp:" + ExternalServerName + ",1433;Database=" + ExternalDatabaseName + ";User ID=" + strUserName + "@" + ExternalServerName.Substring(0, ExternalServerName.IndexOf('.')) + ";Password=" + strPassword + ";Trusted_Connection=False;Encrypt=True;MultipleActiveResultSets=True;Asynchronous Processing=true;Connection Timeout=30;";
+				text = "Server=tcp:" + ExternalServerName + ",1433;Database=" + ExternalDatabaseName + ";" + new SqlConnectionStringBuilder { UserID = strUserName + "@" + ExternalServerName.Substring(0, ExternalServerName.IndexOf('.')), Password = strPassword }.ConnectionString + ";Trusted_Connection=False;Encrypt=True;MultipleActiveResultSets=True;Asynchronous Processing=true;Connection Timeout=30;";
 			}
 			return text;
 		}
