@@ -20,7 +20,7 @@ namespace GardeZo.Tests
     public class ControlEnvironmentTests
     {
         class Item : BaseObject { public string Name; }
-        class Holder : BaseObject { public System.Collections.ObjectModel.Collection<Item> Items = new System.Collections.ObjectModel.Collection<Item>(); }
+        class Holder : BaseObject { public System.Collections.ObjectModel.Collection<Item> Items = new System.Collections.ObjectModel.Collection<Item>(); public Dictionary<string, Item> Map = new Dictionary<string, Item>(); }
 
         [Fact]
         public void Clone_CopiesPublicFields_AsItComesAndWithClonedListItems()
@@ -42,11 +42,15 @@ namespace GardeZo.Tests
             Item first = new Item { Name = "first" };
             Holder holder = new Holder();
             holder.Items.Add(first);
+            holder.Map["a"] = first;
             Holder clone = (Holder)holder.Clone();
             Assert.Equal("first", clone.Items[0].Name);
             Assert.NotSame(first, clone.Items[0]);
             Assert.Same(first, holder.Items[0]);
             Assert.NotSame(holder.Items, clone.Items);
+            Assert.Equal("first", clone.Map["a"].Name);
+            Assert.NotSame(first, clone.Map["a"]);
+            Assert.Same(first, holder.Map["a"]);
         }
 
         [Fact]

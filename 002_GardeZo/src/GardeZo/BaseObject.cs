@@ -47,7 +47,7 @@ namespace GardeZo
 						}
 						foreach (object item in e)
 						{
-							if (item.GetType().GetInterface("ICloneable", true) != null)
+							if (item?.GetType().GetInterface("ICloneable", true) != null)
 							{
 								ICloneable cloneItem = (ICloneable)item; 
 								list[j] = cloneItem.Clone(); 
@@ -60,10 +60,16 @@ namespace GardeZo
 					{
 						IDictionary dic = (IDictionary)fi[i].GetValue(o);
 						j				= 0;
-
-						foreach (DictionaryEntry item in e)
+						if (dic == e)
 						{
-							if (item.Value.GetType().GetInterface("ICloneable", true) != null)
+							fi[i].SetValue(o, dic = (IDictionary)Activator.CreateInstance(dic.GetType()));
+							foreach (DictionaryEntry item in (IDictionary)e)
+								dic.Add(item.Key, item.Value);
+						}
+
+						foreach (DictionaryEntry item in (IDictionary)e)
+						{
+							if (item.Value?.GetType().GetInterface("ICloneable", true) != null)
 							{
 								ICloneable cloneItem = (ICloneable)item.Value; 
 								dic[item.Key] = cloneItem.Clone(); 
