@@ -67,6 +67,17 @@ namespace GardeZo.Tests
             Assert.Equal(4, to.RoleID);
         }
 
+        [Fact]
+        public void CaseNames_AreLookedUpAgainForANewCase()
+        {
+            ControlEnvironment environment = new ControlEnvironment { CaseID = 4, CustomerName = "Acme", ClientName = "Ana" };
+
+            // Here the lookup for the new case ends in the database error, which gives a blank name.
+            environment.CaseID = 5;
+            Assert.Equal("", environment.CustomerName);
+            Assert.Equal("", environment.ClientName);
+        }
+
         static ControlEnvironment Environment(bool azure, ControlEnvironment.AuthenticationType login)
         {
             return new ControlEnvironment

@@ -88,7 +88,7 @@ namespace GardeZo
                     {
                         try
                         {
-                            base.ServiceName = GetScalar("select top 1 [Description] from BAM_Setup_Service_HDR where HDRDisplayID = " + ServiceNoteID.ToString() + " and LanguageID2 = " + LanguageID.ToString()).ToString();
+                            base.ServiceName = GetScalar("select top 1 [Description] from BAM_Setup_Service_HDR where HDRDisplayID = " + ServiceID.ToString() + " and LanguageID2 = " + LanguageID.ToString()).ToString();
                         }
                         catch { base.ServiceName = ""; }
                     }
@@ -109,7 +109,7 @@ namespace GardeZo
             {
                 if (base.CustomerName == String.Empty)
                 {
-                    if (ServiceID > -1 && ServiceID > -1)
+                    if (CaseID > -1)
                     {
                         try
                         {
@@ -134,7 +134,7 @@ namespace GardeZo
             {
                 if (base.ClientName == String.Empty)
                 {
-                    if (ServiceID > -1 && ServiceID > -1)
+                    if (CaseID > -1)
                     {
                         try
                         {

@@ -1099,6 +1099,8 @@ namespace GardeZo
 			set
 			{
 				intCaseID = value;
+				strCustomerName = "";
+				strClientName = "";
 			}
 		}
 
@@ -1180,7 +1182,7 @@ namespace GardeZo
 				strServiceName = value;
 				if (ServiceID < 0)
 				{
-					ServiceID = GetScalarWithDef("SELECT [DisplayID] FROM [CALLEDOR_Setup_Service] WHERE Description = '" + (strServiceName ?? string.Empty).Replace("'", "''") + "' AND LanguageID2 = " + LanguageID, -1);
+					intServiceID = GetScalarWithDef("SELECT [DisplayID] FROM [CALLEDOR_Setup_Service] WHERE Description = '" + (strServiceName ?? string.Empty).Replace("'", "''") + "' AND LanguageID2 = " + LanguageID, -1);
 				}
 			}
 		}
@@ -1203,7 +1205,7 @@ namespace GardeZo
 			{
 				if (strCustomerName == string.Empty)
 				{
-					if (intServiceID > -1 && intServiceID > -1)
+					if (intCaseID > -1)
 					{
 						try
 						{
@@ -1233,7 +1235,7 @@ namespace GardeZo
 			{
 				if (strClientName == string.Empty)
 				{
-					if (intServiceID > -1 && intServiceID > -1)
+					if (intCaseID > -1)
 					{
 						try
 						{
