@@ -645,17 +645,17 @@ namespace GardeZo
             if (GetNewObject || scMain == null)
             { cn = new SqlConnection(ExternalConnString); }
             else
-            { cn = null; }
+            { cn = scMain; }
 
             if (SetInternalObject)
             { scMain = cn; }
 
-            return scMain;
+            return cn;
         }
 
         public SqlCommand GetExternalSQLCommand(string SQL = "")
         {
-            using (SqlCommand cd = new SqlCommand())
+            SqlCommand cd = new SqlCommand();
             {
                 if (scMain != null)
                 {
