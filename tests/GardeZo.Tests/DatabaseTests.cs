@@ -62,21 +62,23 @@ namespace GardeZo.Tests
         }
 
         [Fact]
-        public void FillAdapterAsync_ShowsTheLoadingPanelOverTheControl_ThenTheError()
+        public void FillAdapterAsync_ShowsTheLoadingPanelOverTheControl_ThenHidesItAndShowsTheError()
         {
             Panel control = new Panel { Size = new Size(400, 300) };
             new Form().Controls.Add(control);
             SqlDataAdapter adapter = new SqlDataAdapter(new SqlCommand("select 1"));
+            LoadingPanel panel = null;
 
             List<string> shown = Dialogs.Closing(() =>
             {
                 Environment().fillAdapterAsync(adapter, new DataSet(), true, control, data => { });
-                LoadingPanel panel = Assert.IsType<LoadingPanel>(control.Tag);
+                panel = Assert.IsType<LoadingPanel>(control.Tag);
                 Assert.Same(control, panel.Parent);
                 Assert.Equal(new Point(200 - panel.Controls[0].Width / 2, 150 - panel.Controls[0].Height / 2), panel.Location);
             }, 1);
 
             Assert.Single(shown);
+            Assert.True(panel.IsDisposed);
         }
     }
 }

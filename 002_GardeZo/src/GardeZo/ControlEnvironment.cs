@@ -1706,6 +1706,7 @@ namespace GardeZo
 			}
 			catch (Exception ex)
 			{
+				HideLoadingPanel((Control)((List<object>)list)[3]);
 				MessageBox.Show(ex.Message);
 			}
 		}
@@ -1749,6 +1750,8 @@ namespace GardeZo
 				control.Invoke(method, control);
 				return;
 			}
+			control.SizeChanged -= control_SizeChanged;
+			control.LocationChanged -= control_LocationChanged;
 			control.SizeChanged += control_SizeChanged;
 			control.LocationChanged += control_LocationChanged;
 		}
