@@ -528,7 +528,7 @@ namespace GardeZo
 
                     bam_StartDate = (DateTime)dCmd.ExecuteScalar();
                 }
-                catch { }
+                catch (Exception ex) { DevExpress.XtraEditors.XtraMessageBox.Show("Error in DueDate: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop); }
 
                 conn.Close();
             }

@@ -2179,8 +2179,9 @@ namespace GardeZo
 					sQLCommand.Parameters.Add(new SqlParameter("Type", Type));
 					result = (DateTime)sQLCommand.ExecuteScalar();
 				}
-				catch
+				catch (Exception ex)
 				{
+					MessageBox.Show("Error in DueDate: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 				sQLConnection.Close();
 			}
