@@ -173,9 +173,9 @@ namespace GardeZo
 
         public void LoadDataInChekedComboBox(DevExpress.XtraEditors.CheckedComboBoxEdit cb, int Type, int LanguageID2, int ReturnStringType)
         {
+            SqlConnection sqlConn = null;
             try
             {
-                SqlConnection sqlConn;
                 SqlCommand cmd;
 
                 sqlConn = GetSQLConnection();
@@ -217,6 +217,8 @@ namespace GardeZo
             }
             catch (Exception ex)
             {
+                if (sqlConn != null)
+                    sqlConn.Close();
                 DevExpress.XtraEditors.XtraMessageBox.Show(ex.Message, "Error");
 
             }
@@ -225,9 +227,9 @@ namespace GardeZo
 
         public void LoadDataInCombo(DevExpress.XtraEditors.ComboBoxEdit cb, int Type, int LanguageID2, int ReturnStringType)
         {
+            SqlConnection sqlConn = null;
             try
             {
-                SqlConnection sqlConn;
                 SqlCommand cmd;
 
                 sqlConn = GetSQLConnection();
@@ -269,6 +271,8 @@ namespace GardeZo
             }
             catch (Exception ex)
             {
+                if (sqlConn != null)
+                    sqlConn.Close();
                 DevExpress.XtraEditors.XtraMessageBox.Show(ex.Message, "Error");
 
             }

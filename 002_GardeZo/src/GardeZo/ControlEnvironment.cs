@@ -1418,9 +1418,10 @@ namespace GardeZo
 
 		public void LoadDataInChekedComboBox(CheckedComboBoxEdit cb, int Type, int LanguageID2, int ReturnStringType)
 		{
+			SqlConnection sQLConnection = null;
 			try
 			{
-				SqlConnection sQLConnection = GetSQLConnection();
+				sQLConnection = GetSQLConnection();
 				sQLConnection.Open();
 				SqlCommand sqlCommand = sQLConnection.CreateCommand();
 				sqlCommand.CommandText = "select * from CALLEDOR_Setup_DualID_Component where Type = @Type AND LanguageID2=@LanguageID2 AND isActive=1 ORDER BY DisplayID";
@@ -1441,6 +1442,7 @@ namespace GardeZo
 			}
 			catch (Exception ex)
 			{
+				sQLConnection?.Close();
 				BLException = new ApplicationException("(CE00001)" + ex.Message);
 				BLException.Source = "ControlEnvironment";
 				throw BLException;
@@ -1626,9 +1628,10 @@ namespace GardeZo
 
 		public int GetTableIdent(string TableName)
 		{
+			SqlConnection sQLConnection = null;
 			try
 			{
-				SqlConnection sQLConnection = GetSQLConnection();
+				sQLConnection = GetSQLConnection();
 				sQLConnection.Open();
 				SqlCommand sQLCommand = GetSQLCommand();
 				sQLCommand.Connection = sQLConnection;
@@ -1641,6 +1644,10 @@ namespace GardeZo
 				BLException = new ApplicationException("(CE00401)" + ex.Message);
 				BLException.Source = "ControlEnvironment";
 				throw BLException;
+			}
+			finally
+			{
+				sQLConnection?.Close();
 			}
 		}
 
@@ -2149,6 +2156,7 @@ namespace GardeZo
 				catch (Exception ex)
 				{
 					MessageBox.Show("Error in: ExecuteSQL. Wrong SQL: " + SQL + "\r\n" + "Detailes:" + ex.Message);
+					sQLConnection.Close();
 					return false;
 				}
 				sQLConnection.Close();
@@ -2452,7 +2460,7 @@ namespace GardeZo
 				sqlCommand.Connection = sqlConnection;
 				sqlCommand.CommandType = CommandType.Text;
 				sqlCommand.CommandText = SQLQury;
-				sqlDataReader = sqlCommand.ExecuteReader();
+				sqlDataReader = sqlCommand.ExecuteReader(CommandBehavior.CloseConnection);
 				return sqlDataReader;
 			}
 			catch (Exception ex)
