@@ -146,9 +146,9 @@ namespace WaitApp.Remote.Service.Controllers
                 {
                     _context.Database.ExecuteSqlRaw($"TRUNCATE TABLE [{videoTableName}]");
                 }
-                catch (Exception ed)
+                catch (Exception ex)
                 {
-                    Console.WriteLine(ed.Message);
+                    Console.WriteLine(ex.Message);
                 }
                 
                 var files = GetFilesByExtensions(new DirectoryInfo(ViewData["VideoDir"] as string), ViewData["SupportedExt"] as string);
@@ -226,7 +226,7 @@ namespace WaitApp.Remote.Service.Controllers
         {
             if (ModelState.IsValid)
             {
-                _context.Video.RemoveRange(_context.Video.Where(x => true));
+                _context.Video.RemoveRange(_context.Video);
                 _context.SaveChanges();
             }
             return RedirectToAction("Index");
@@ -245,7 +245,7 @@ namespace WaitApp.Remote.Service.Controllers
 
         public async Task<IActionResult> DeletePath(string path)
         {
-            if (string.IsNullOrEmpty(path) || string.IsNullOrWhiteSpace(path)) return NotFound();
+            if (string.IsNullOrWhiteSpace(path)) return NotFound();
 
             try
             {
@@ -262,7 +262,7 @@ namespace WaitApp.Remote.Service.Controllers
 
                 return Ok();
             }
-            catch (FormatException formatException)
+            catch (FormatException)
             {
                 return NotFound();
             }
@@ -294,8 +294,7 @@ namespace WaitApp.Remote.Service.Controllers
         {
             if (extensions == null)
                 throw new ArgumentNullException("extensions");
-            IEnumerable<FileInfo> files = dir.EnumerateFiles();
-            return files.Where(f => extensions.Contains(f.Extension));
+            return dir.EnumerateFiles().Where(f => extensions.Contains(f.Extension));
         }
         
         public async Task<IActionResult> DeleteMissingVideos()
@@ -311,7 +310,7 @@ namespace WaitApp.Remote.Service.Controllers
 
                 await _context.SaveChangesAsync();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return StatusCode(StatusCodes.Status500InternalServerError);
             }
