@@ -1418,12 +1418,12 @@ namespace GardeZo
 
 		public void LoadDataInChekedComboBox(CheckedComboBoxEdit cb, int Type, int LanguageID2, int ReturnStringType)
 		{
-			SqlConnection sQLConnection = null;
+			SqlConnection sqlConnection = null;
 			try
 			{
-				sQLConnection = GetSQLConnection();
-				sQLConnection.Open();
-				SqlCommand sqlCommand = sQLConnection.CreateCommand();
+				sqlConnection = GetSQLConnection();
+				sqlConnection.Open();
+				SqlCommand sqlCommand = sqlConnection.CreateCommand();
 				sqlCommand.CommandText = "select * from CALLEDOR_Setup_DualID_Component where Type = @Type AND LanguageID2=@LanguageID2 AND isActive=1 ORDER BY DisplayID";
 				SqlParameter sqlParameter = new SqlParameter("@Type", Type);
 				sqlCommand.Parameters.Add(sqlParameter);
@@ -1438,11 +1438,11 @@ namespace GardeZo
 					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (Exception ex)
 			{
-				sQLConnection?.Close();
+				sqlConnection?.Close();
 				BLException = new ApplicationException("(CE00001)" + ex.Message);
 				BLException.Source = "ControlEnvironment";
 				throw BLException;
@@ -1453,9 +1453,9 @@ namespace GardeZo
 		{
 			try
 			{
-				SqlConnection sQLConnection = GetSQLConnection();
-				sQLConnection.Open();
-				SqlCommand sqlCommand = sQLConnection.CreateCommand();
+				SqlConnection sqlConnection = GetSQLConnection();
+				sqlConnection.Open();
+				SqlCommand sqlCommand = sqlConnection.CreateCommand();
 				sqlCommand.CommandText = "select * from CALLEDOR_Setup_DualID_Component where Type = @Type AND LanguageID2=@LanguageID2 AND isActive=1  ORDER BY DisplayID";
 				SqlParameter sqlParameter = new SqlParameter("@Type", Type);
 				sqlCommand.Parameters.Add(sqlParameter);
@@ -1470,7 +1470,7 @@ namespace GardeZo
 					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (Exception ex)
 			{
@@ -1484,9 +1484,9 @@ namespace GardeZo
 		{
 			try
 			{
-				SqlConnection sQLConnection = GetSQLConnection();
-				sQLConnection.Open();
-				SqlCommand sqlCommand = sQLConnection.CreateCommand();
+				SqlConnection sqlConnection = GetSQLConnection();
+				sqlConnection.Open();
+				SqlCommand sqlCommand = sqlConnection.CreateCommand();
 				sqlCommand.CommandText = "select * from CALLEDOR_Setup_DualID_Component where Type = @Type AND LanguageID2= @LanguageID2 AND isActive=1 ORDER BY DisplayID";
 				SqlParameter sqlParameter = new SqlParameter("@Type", Type);
 				sqlCommand.Parameters.Add(sqlParameter);
@@ -1501,7 +1501,7 @@ namespace GardeZo
 					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (Exception ex)
 			{
@@ -1515,9 +1515,9 @@ namespace GardeZo
 		{
 			try
 			{
-				SqlConnection sQLConnection = GetSQLConnection();
-				sQLConnection.Open();
-				SqlCommand sqlCommand = sQLConnection.CreateCommand();
+				SqlConnection sqlConnection = GetSQLConnection();
+				sqlConnection.Open();
+				SqlCommand sqlCommand = sqlConnection.CreateCommand();
 				sqlCommand.CommandText = "select * from CALLEDOR_Setup_DualID_Component where Type = @Type AND LanguageID2=@LanguageID2 AND isActive=1 ORDER BY DisplayID";
 				SqlParameter sqlParameter = new SqlParameter("@Type", Type);
 				sqlCommand.Parameters.Add(sqlParameter);
@@ -1532,7 +1532,7 @@ namespace GardeZo
 					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (Exception ex)
 			{
@@ -1566,9 +1566,9 @@ namespace GardeZo
 		{
 			try
 			{
-				SqlConnection sQLConnection = GetSQLConnection();
-				sQLConnection.Open();
-				SqlCommand sqlCommand = sQLConnection.CreateCommand();
+				SqlConnection sqlConnection = GetSQLConnection();
+				sqlConnection.Open();
+				SqlCommand sqlCommand = sqlConnection.CreateCommand();
 				sqlCommand.CommandText = SQL;
 				SqlParameter sqlParameter = new SqlParameter("@LanguageID2", LanguageID2);
 				sqlCommand.Parameters.Add(sqlParameter);
@@ -1581,7 +1581,7 @@ namespace GardeZo
 					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader[RowID], (int)sqlDataReader[DisplayID], ReturnStringType));
 				}
 				sqlDataReader.Close();
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (Exception ex)
 			{
@@ -1628,16 +1628,16 @@ namespace GardeZo
 
 		public int GetTableIdent(string TableName)
 		{
-			SqlConnection sQLConnection = null;
+			SqlConnection sqlConnection = null;
 			try
 			{
-				sQLConnection = GetSQLConnection();
-				sQLConnection.Open();
-				SqlCommand sQLCommand = GetSQLCommand();
-				sQLCommand.Connection = sQLConnection;
-				sQLCommand.CommandText = "select convert(int, IDENT_CURRENT(@TableName)) as ident";
-				sQLCommand.Parameters.AddWithValue("@TableName", (object)TableName ?? DBNull.Value);
-				return (int)sQLCommand.ExecuteScalar();
+				sqlConnection = GetSQLConnection();
+				sqlConnection.Open();
+				SqlCommand sqlCommand = GetSQLCommand();
+				sqlCommand.Connection = sqlConnection;
+				sqlCommand.CommandText = "select convert(int, IDENT_CURRENT(@TableName)) as ident";
+				sqlCommand.Parameters.AddWithValue("@TableName", (object)TableName ?? DBNull.Value);
+				return (int)sqlCommand.ExecuteScalar();
 			}
 			catch (Exception ex)
 			{
@@ -1647,7 +1647,7 @@ namespace GardeZo
 			}
 			finally
 			{
-				sQLConnection?.Close();
+				sqlConnection?.Close();
 			}
 		}
 
@@ -2138,28 +2138,28 @@ namespace GardeZo
 
 		public bool ExecuteSQL(string SQL, SqlParameter[] parms = null)
 		{
-			SqlConnection sQLConnection = GetSQLConnection();
-			SqlCommand sQLCommand = GetSQLCommand();
+			SqlConnection sqlConnection = GetSQLConnection();
+			SqlCommand sqlCommand = GetSQLCommand();
 			try
 			{
-				sQLConnection.Open();
-				sQLCommand.CommandText = SQL;
-				sQLCommand.Parameters.Clear();
+				sqlConnection.Open();
+				sqlCommand.CommandText = SQL;
+				sqlCommand.Parameters.Clear();
 				if (parms != null)
 				{
-					sQLCommand.Parameters.AddRange(parms);
+					sqlCommand.Parameters.AddRange(parms);
 				}
 				try
 				{
-					sQLCommand.ExecuteNonQuery();
+					sqlCommand.ExecuteNonQuery();
 				}
 				catch (Exception ex)
 				{
 					MessageBox.Show("Error in: ExecuteSQL. Wrong SQL: " + SQL + "\r\n" + "Detailes:" + ex.Message);
-					sQLConnection.Close();
+					sqlConnection.Close();
 					return false;
 				}
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (Exception ex2)
 			{
@@ -2172,26 +2172,26 @@ namespace GardeZo
 		public DateTime CALLEDORDueDate(DateTime StartDate, int CountryID, int ProvinceID, int NoDays, int Type)
 		{
 			DateTime result = StartDate;
-			SqlConnection sQLConnection = GetSQLConnection();
-			SqlCommand sQLCommand = GetSQLCommand();
+			SqlConnection sqlConnection = GetSQLConnection();
+			SqlCommand sqlCommand = GetSQLCommand();
 			try
 			{
-				sQLConnection.Open();
-				sQLCommand.CommandText = "SELECT DueDate(@StartDate, @CountryID, @ProvinceID, @NoDays, @Type) as DT";
+				sqlConnection.Open();
+				sqlCommand.CommandText = "SELECT DueDate(@StartDate, @CountryID, @ProvinceID, @NoDays, @Type) as DT";
 				try
 				{
-					sQLCommand.Parameters.Add(new SqlParameter("StartDate", StartDate));
-					sQLCommand.Parameters.Add(new SqlParameter("CountryID", CountryID));
-					sQLCommand.Parameters.Add(new SqlParameter("ProvinceID", ProvinceID));
-					sQLCommand.Parameters.Add(new SqlParameter("NoDays", NoDays));
-					sQLCommand.Parameters.Add(new SqlParameter("Type", Type));
-					result = (DateTime)sQLCommand.ExecuteScalar();
+					sqlCommand.Parameters.Add(new SqlParameter("StartDate", StartDate));
+					sqlCommand.Parameters.Add(new SqlParameter("CountryID", CountryID));
+					sqlCommand.Parameters.Add(new SqlParameter("ProvinceID", ProvinceID));
+					sqlCommand.Parameters.Add(new SqlParameter("NoDays", NoDays));
+					sqlCommand.Parameters.Add(new SqlParameter("Type", Type));
+					result = (DateTime)sqlCommand.ExecuteScalar();
 				}
 				catch (Exception ex)
 				{
 					MessageBox.Show("Error in DueDate: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (Exception ex)
 			{
@@ -2213,20 +2213,20 @@ namespace GardeZo
 		public object GetScalar(string SQL)
 		{
 			object result = null;
-			SqlConnection sQLConnection = GetSQLConnection();
-			SqlCommand sQLCommand = GetSQLCommand();
+			SqlConnection sqlConnection = GetSQLConnection();
+			SqlCommand sqlCommand = GetSQLCommand();
 			try
 			{
-				sQLConnection.Open();
-				sQLCommand.CommandText = SQL;
+				sqlConnection.Open();
+				sqlCommand.CommandText = SQL;
 				try
 				{
-					result = sQLCommand.ExecuteScalar();
+					result = sqlCommand.ExecuteScalar();
 				}
 				catch
 				{
 				}
-				sQLConnection.Close();
+				sqlConnection.Close();
 			}
 			catch (ThreadAbortException ex)
 			{
@@ -2393,10 +2393,10 @@ namespace GardeZo
 			{
 				DataSet dataSet = new DataSet();
 				GetSQLConnection();
-				SqlCommand sQLCommand = GetSQLCommand();
+				SqlCommand sqlCommand = GetSQLCommand();
 				sql = ReplaceSystemVarsInString(sql);
-				sQLCommand.CommandText = sql;
-				SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(sQLCommand);
+				sqlCommand.CommandText = sql;
+				SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(sqlCommand);
 				dataSet.Clear();
 				sqlDataAdapter.Fill(dataSet, "Data");
 				BindingSource bindingSource = new BindingSource(dataSet, "Data");
