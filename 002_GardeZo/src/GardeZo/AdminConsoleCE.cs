@@ -546,20 +546,20 @@ namespace GardeZo
 
         public string DecryptBamWeb(string INText)
         {
-            string encyptionKey = "IV_PLACEHOLDER16";
-            string sInitVector = "SALT_PLACEHOLDER";
+            string strInitVector = "IV_PLACEHOLDER16";
+            string strSalt = "SALT_PLACEHOLDER";
 
             string strPasswordPhrase = "PASSPHRASE_PLACEHOLDER";
             string strHashName = "SHA1";
             int iterations = 2;
             int keySize = 256;
 
-            byte[] initVectorBytes = Encoding.ASCII.GetBytes(encyptionKey);
-            byte[] initVectorBytes2 = Encoding.ASCII.GetBytes(sInitVector);
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+            byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
 
-            byte[] DecryptedBuffer = Convert.FromBase64String(INText);
+            byte[] cipherTextBytes = Convert.FromBase64String(INText);
 
-            PasswordDeriveBytes password = new PasswordDeriveBytes(strPasswordPhrase, initVectorBytes2, strHashName, iterations);
+            PasswordDeriveBytes password = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, strHashName, iterations);
 
             byte[] keyBytes = password.GetBytes(keySize / 8);
 
@@ -569,17 +569,17 @@ namespace GardeZo
 
             ICryptoTransform decryptor = symmetricKey.CreateDecryptor(keyBytes, initVectorBytes);
 
-            MemoryStream memoryStreamDec = new MemoryStream(DecryptedBuffer);
+            MemoryStream memoryStreamDec = new MemoryStream(cipherTextBytes);
 
-            CryptoStream cryptoStream2 = new CryptoStream(memoryStreamDec, decryptor, CryptoStreamMode.Read);
+            CryptoStream cryptoStream = new CryptoStream(memoryStreamDec, decryptor, CryptoStreamMode.Read);
 
-            byte[] plainTextBytes = new byte[DecryptedBuffer.Length];
+            byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
             //Read from the stream
-            int decryptedByteCount = cryptoStream2.Read(plainTextBytes, 0, plainTextBytes.Length);
+            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
 
             memoryStreamDec.Close();
-            cryptoStream2.Close();
+            cryptoStream.Close();
 
             string strValue = Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
 
@@ -588,8 +588,8 @@ namespace GardeZo
 
         public string EncryptBamWeb(string INText)
         {
-            string encyptionKey = "IV_PLACEHOLDER16";
-            string sInitVector = "SALT_PLACEHOLDER";
+            string strInitVector = "IV_PLACEHOLDER16";
+            string strSalt = "SALT_PLACEHOLDER";
 
             string strPasswordPhrase = "PASSPHRASE_PLACEHOLDER";
             string strHashName = "SHA1";
@@ -597,12 +597,12 @@ namespace GardeZo
             int keySize = 256;
 
 
-            byte[] initVectorBytes = Encoding.ASCII.GetBytes(encyptionKey);
-            byte[] initVectorBytes2 = Encoding.ASCII.GetBytes(sInitVector);
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+            byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
 
-            byte[] PInptBuffer = Encoding.UTF8.GetBytes(INText);
+            byte[] plainTextBytes = Encoding.UTF8.GetBytes(INText);
 
-            PasswordDeriveBytes password = new PasswordDeriveBytes(strPasswordPhrase, initVectorBytes2, strHashName, iterations);
+            PasswordDeriveBytes password = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, strHashName, iterations);
             byte[] keyBytes = password.GetBytes(keySize / 8);
 
             RijndaelManaged symmetricKey = new RijndaelManaged();
@@ -615,7 +615,7 @@ namespace GardeZo
 
             CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
 
-            cryptoStream.Write(PInptBuffer, 0, PInptBuffer.Length);
+            cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
             cryptoStream.FlushFinalBlock();
 
             byte[] cipherTextBytes = memoryStream.ToArray();
