@@ -2479,47 +2479,47 @@ namespace GardeZo
 
 		private string KljucSastavi(string INText)
 		{
-			string s = "IV_PLACEHOLDER";
-			string s2 = "SALT_PLACEHOLDER_A";
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_A";
-			byte[] array = Convert.FromBase64String(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER";
+			string strSalt = "SALT_PLACEHOLDER_A";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_A";
+			byte[] cipherTextBytes = Convert.FromBase64String(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateDecryptor(rgbKey, bytes);
-			MemoryStream stream = new MemoryStream(array);
+			}.CreateDecryptor(keyBytes, initVectorBytes);
+			MemoryStream stream = new MemoryStream(cipherTextBytes);
 			CryptoStream cryptoStream = new CryptoStream(stream, transform, CryptoStreamMode.Read);
-			byte[] array2 = new byte[array.Length];
-			int count = cryptoStream.Read(array2, 0, array2.Length);
+			byte[] plainTextBytes = new byte[cipherTextBytes.Length];
+			int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
 			stream.Close();
 			cryptoStream.Close();
-			return Encoding.UTF8.GetString(array2, 0, count);
+			return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
 		}
 
 		public string KljucRastavi(string INText)
 		{
-			string s = "IV_PLACEHOLDER";
-			string s2 = "SALT_PLACEHOLDER_A";
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_A";
-			byte[] bytes3 = Encoding.UTF8.GetBytes(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER";
+			string strSalt = "SALT_PLACEHOLDER_A";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_A";
+			byte[] plainTextBytes = Encoding.UTF8.GetBytes(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateEncryptor(rgbKey, bytes);
+			}.CreateEncryptor(keyBytes, initVectorBytes);
 			MemoryStream memoryStream = new MemoryStream();
 			CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-			cryptoStream.Write(bytes3, 0, bytes3.Length);
+			cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
 			cryptoStream.FlushFinalBlock();
-			byte[] array = memoryStream.ToArray();
+			byte[] cipherTextBytes = memoryStream.ToArray();
 			memoryStream.Close();
 			cryptoStream.Close();
-			return Convert.ToBase64String(array);
+			return Convert.ToBase64String(cipherTextBytes);
 		}
 
 		public string DecryptCALLEDOR(string INText)
@@ -2528,24 +2528,24 @@ namespace GardeZo
 			{
 				return string.Empty;
 			}
-			string s = "IV_PLACEHOLDER_B";
-			string s2 = "SALT_PLACEHOLDER_B";
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_B";
-			byte[] array = Convert.FromBase64String(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER_B";
+			string strSalt = "SALT_PLACEHOLDER_B";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_B";
+			byte[] cipherTextBytes = Convert.FromBase64String(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateDecryptor(rgbKey, bytes);
-			MemoryStream stream = new MemoryStream(array);
+			}.CreateDecryptor(keyBytes, initVectorBytes);
+			MemoryStream stream = new MemoryStream(cipherTextBytes);
 			CryptoStream cryptoStream = new CryptoStream(stream, transform, CryptoStreamMode.Read);
-			byte[] array2 = new byte[array.Length];
-			int count = cryptoStream.Read(array2, 0, array2.Length);
+			byte[] plainTextBytes = new byte[cipherTextBytes.Length];
+			int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
 			stream.Close();
 			cryptoStream.Close();
-			return Encoding.UTF8.GetString(array2, 0, count);
+			return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
 		}
 
 		public string DecryptCALLEDOR(string INText, string salt = "SALT_PLACEHOLDER_B")
@@ -2554,70 +2554,68 @@ namespace GardeZo
 			{
 				return string.Empty;
 			}
-			string s = "IV_PLACEHOLDER_B";
-			string s2 = salt;
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_B";
-			byte[] array = Convert.FromBase64String(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER_B";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(salt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_B";
+			byte[] cipherTextBytes = Convert.FromBase64String(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateDecryptor(rgbKey, bytes);
-			MemoryStream stream = new MemoryStream(array);
+			}.CreateDecryptor(keyBytes, initVectorBytes);
+			MemoryStream stream = new MemoryStream(cipherTextBytes);
 			CryptoStream cryptoStream = new CryptoStream(stream, transform, CryptoStreamMode.Read);
-			byte[] array2 = new byte[array.Length];
-			int count = cryptoStream.Read(array2, 0, array2.Length);
+			byte[] plainTextBytes = new byte[cipherTextBytes.Length];
+			int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
 			stream.Close();
 			cryptoStream.Close();
-			return Encoding.UTF8.GetString(array2, 0, count);
+			return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
 		}
 
 		public string EncryptCALLEDOR(string INText)
 		{
-			string s = "IV_PLACEHOLDER_B";
-			string s2 = "SALT_PLACEHOLDER_B";
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_B";
-			byte[] bytes3 = Encoding.UTF8.GetBytes(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER_B";
+			string strSalt = "SALT_PLACEHOLDER_B";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_B";
+			byte[] plainTextBytes = Encoding.UTF8.GetBytes(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateEncryptor(rgbKey, bytes);
+			}.CreateEncryptor(keyBytes, initVectorBytes);
 			MemoryStream memoryStream = new MemoryStream();
 			CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-			cryptoStream.Write(bytes3, 0, bytes3.Length);
+			cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
 			cryptoStream.FlushFinalBlock();
-			byte[] array = memoryStream.ToArray();
+			byte[] cipherTextBytes = memoryStream.ToArray();
 			memoryStream.Close();
 			cryptoStream.Close();
-			return Convert.ToBase64String(array);
+			return Convert.ToBase64String(cipherTextBytes);
 		}
 
 		public string EncryptCALLEDOR(string INText, string salt = "SALT_PLACEHOLDER_B")
 		{
-			string s = "IV_PLACEHOLDER_B";
-			string s2 = salt;
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_B";
-			byte[] bytes3 = Encoding.UTF8.GetBytes(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER_B";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(salt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_B";
+			byte[] plainTextBytes = Encoding.UTF8.GetBytes(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateEncryptor(rgbKey, bytes);
+			}.CreateEncryptor(keyBytes, initVectorBytes);
 			MemoryStream memoryStream = new MemoryStream();
 			CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-			cryptoStream.Write(bytes3, 0, bytes3.Length);
+			cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
 			cryptoStream.FlushFinalBlock();
-			byte[] array = memoryStream.ToArray();
+			byte[] cipherTextBytes = memoryStream.ToArray();
 			memoryStream.Close();
 			cryptoStream.Close();
-			return Convert.ToBase64String(array);
+			return Convert.ToBase64String(cipherTextBytes);
 		}
 
 		private string LoginProvjeriUDB(string INText)
@@ -3374,47 +3372,47 @@ namespace GardeZo
 			{
 				return string.Empty;
 			}
-			string s = "IV_PLACEHOLDER_C";
-			string s2 = "SALT_PLACEHOLDER_B";
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_C";
-			byte[] array = Convert.FromBase64String(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER_C";
+			string strSalt = "SALT_PLACEHOLDER_B";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_C";
+			byte[] cipherTextBytes = Convert.FromBase64String(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateDecryptor(rgbKey, bytes);
-			MemoryStream stream = new MemoryStream(array);
+			}.CreateDecryptor(keyBytes, initVectorBytes);
+			MemoryStream stream = new MemoryStream(cipherTextBytes);
 			CryptoStream cryptoStream = new CryptoStream(stream, transform, CryptoStreamMode.Read);
-			byte[] array2 = new byte[array.Length];
-			int count = cryptoStream.Read(array2, 0, array2.Length);
+			byte[] plainTextBytes = new byte[cipherTextBytes.Length];
+			int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
 			stream.Close();
 			cryptoStream.Close();
-			return Encoding.UTF8.GetString(array2, 0, count);
+			return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
 		}
 
 		public string FamilySpeakPDFEncrypt(string INText)
 		{
-			string s = "IV_PLACEHOLDER_C";
-			string s2 = "SALT_PLACEHOLDER_B";
-			byte[] bytes = Encoding.ASCII.GetBytes(s);
-			byte[] bytes2 = Encoding.ASCII.GetBytes(s2);
-			string s3 = "KEY_PLACEHOLDER_C";
-			byte[] bytes3 = Encoding.UTF8.GetBytes(INText);
-			byte[] rgbKey = new PasswordDeriveBytes(s3, bytes2, "SHA1", 2).GetBytes(256 / 8);
+			string strInitVector = "IV_PLACEHOLDER_C";
+			string strSalt = "SALT_PLACEHOLDER_B";
+			byte[] initVectorBytes = Encoding.ASCII.GetBytes(strInitVector);
+			byte[] saltBytes = Encoding.ASCII.GetBytes(strSalt);
+			string strPasswordPhrase = "KEY_PLACEHOLDER_C";
+			byte[] plainTextBytes = Encoding.UTF8.GetBytes(INText);
+			byte[] keyBytes = new PasswordDeriveBytes(strPasswordPhrase, saltBytes, "SHA1", 2).GetBytes(256 / 8);
 			ICryptoTransform transform = new RijndaelManaged
 			{
 				Mode = CipherMode.CBC
-			}.CreateEncryptor(rgbKey, bytes);
+			}.CreateEncryptor(keyBytes, initVectorBytes);
 			MemoryStream memoryStream = new MemoryStream();
 			CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-			cryptoStream.Write(bytes3, 0, bytes3.Length);
+			cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
 			cryptoStream.FlushFinalBlock();
-			byte[] array = memoryStream.ToArray();
+			byte[] cipherTextBytes = memoryStream.ToArray();
 			memoryStream.Close();
 			cryptoStream.Close();
-			return Convert.ToBase64String(array);
+			return Convert.ToBase64String(cipherTextBytes);
 		}
 	}
 }
