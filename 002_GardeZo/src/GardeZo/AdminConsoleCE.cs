@@ -11,7 +11,7 @@ namespace GardeZo
     public class AdminConsoleCE : ControlEnvironment
     {
 
-        SqlConnection scMain;
+        SqlConnection scExternal;
 
 
         int intCanImpersonateRoleID = 7;
@@ -646,13 +646,13 @@ namespace GardeZo
         {
             SqlConnection cn;
 
-            if (GetNewObject || scMain == null)
+            if (GetNewObject || scExternal == null)
             { cn = new SqlConnection(ExternalConnString); }
             else
-            { cn = scMain; }
+            { cn = scExternal; }
 
             if (SetInternalObject)
-            { scMain = cn; }
+            { scExternal = cn; }
 
             return cn;
         }
@@ -661,9 +661,9 @@ namespace GardeZo
         {
             SqlCommand cd = new SqlCommand();
             {
-                if (scMain != null)
+                if (scExternal != null)
                 {
-                    cd.Connection = scMain;
+                    cd.Connection = scExternal;
                 }
                 else
                 {
