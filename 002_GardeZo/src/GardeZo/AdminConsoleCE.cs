@@ -191,7 +191,7 @@ namespace GardeZo
 
 
                 SqlDataReader reader = cmd.ExecuteReader();
-                ((DevExpress.XtraEditors.Controls.ListBoxItemCollection)(cb.Properties.Items)).Clear();
+                cb.Properties.Items.Clear();
 
 
                 while (reader.Read())
@@ -385,7 +385,7 @@ namespace GardeZo
                 cmd.Connection = conn;
                 cmd.CommandText = SQLQury;
 
-                int strValue = (int)cmd.ExecuteScalar();
+                int intCount = (int)cmd.ExecuteScalar();
 
                 if (cmd != null)
                     cmd.Dispose();
@@ -393,7 +393,7 @@ namespace GardeZo
                 if (conn != null)
                     conn.Dispose();
 
-                return strValue;
+                return intCount;
             }
             catch (Exception ex)
             {
@@ -513,7 +513,7 @@ namespace GardeZo
 
         public DateTime BAMDueDate(DateTime StartDate, int CountryID, int ProvinceID, int NoDays, int Type)
         {
-            DateTime bam_StartDate = StartDate;
+            DateTime dueDate = StartDate;
 
             SqlConnection conn = GetSQLConnection();
             SqlCommand dCmd = GetSQLCommand();
@@ -530,7 +530,7 @@ namespace GardeZo
                     dCmd.Parameters.Add(new SqlParameter("NoDays", NoDays));
                     dCmd.Parameters.Add(new SqlParameter("Type", Type));
 
-                    bam_StartDate = (DateTime)dCmd.ExecuteScalar();
+                    dueDate = (DateTime)dCmd.ExecuteScalar();
                 }
                 catch (Exception ex) { DevExpress.XtraEditors.XtraMessageBox.Show("Error in DueDate: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop); }
 
@@ -541,7 +541,7 @@ namespace GardeZo
                 DevExpress.XtraEditors.XtraMessageBox.Show("Error in DueDate: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
             }
 
-            return bam_StartDate;
+            return dueDate;
         }
 
         public string DecryptBamWeb(string INText)
