@@ -1666,10 +1666,10 @@ namespace GardeZo
 
 		public static void SelectRowHandleByColumnValue(GridView view, string ColumnFieldName, object value)
 		{
-			int rowHandleByColumnValue = GetRowHandleByColumnValue(view, ColumnFieldName, value);
-			if (rowHandleByColumnValue != int.MinValue)
+			int rowHandle = GetRowHandleByColumnValue(view, ColumnFieldName, value);
+			if (rowHandle != GridControl.InvalidRowHandle)
 			{
-				view.FocusedRowHandle = rowHandleByColumnValue;
+				view.FocusedRowHandle = rowHandle;
 			}
 		}
 
@@ -1735,7 +1735,7 @@ namespace GardeZo
 				}
 				try
 				{
-					if (((Control)(LoadingPanel)control.Tag).IsDisposed)
+					if (((LoadingPanel)control.Tag).IsDisposed)
 					{
 						control.Tag = new LoadingPanel(control, null);
 						((LoadingPanel)control.Tag).Relocate();
@@ -1816,7 +1816,7 @@ namespace GardeZo
 				delegateRelocateLoadingPanel method = RelocateLoadingPanel;
 				control.Invoke(method, control, fLoadingPanel);
 			}
-			else if (fLoadingPanel != null && !((Control)fLoadingPanel).IsDisposed)
+			else if (fLoadingPanel != null && !fLoadingPanel.IsDisposed)
 			{
 				fLoadingPanel.Relocate();
 			}
