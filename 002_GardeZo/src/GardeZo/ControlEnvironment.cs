@@ -84,7 +84,7 @@ namespace GardeZo
 
 		private string strPassword = "";
 
-		private int intRoleID2 = -1;
+		private int intRoleID = -1;
 
 		private string strRole = "";
 
@@ -1058,11 +1058,11 @@ namespace GardeZo
 		{
 			get
 			{
-				return intRoleID2;
+				return intRoleID;
 			}
 			set
 			{
-				intRoleID2 = value;
+				intRoleID = value;
 			}
 		}
 
@@ -3149,12 +3149,12 @@ namespace GardeZo
 					{
 						if (tblUserPermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RegUserID") == intUserID) != null)
 						{
-							if (tblUserPermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RegUserID") == intUserID && y.Field<int>("RoleID") == intRoleID2 && y.Field<int>("ResourceID") == resourceID && y.Field<int>("PreferenceID") == x.Field<int>("RowID"))?.Field<int?>("RowID").HasValue == true)
+							if (tblUserPermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RegUserID") == intUserID && y.Field<int>("RoleID") == intRoleID && y.Field<int>("ResourceID") == resourceID && y.Field<int>("PreferenceID") == x.Field<int>("RowID"))?.Field<int?>("RowID").HasValue == true)
 							{
 								lista.Add(x.Field<string>("Name"));
 							}
 						}
-						else if (tblRolePermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RoleID") == intRoleID2 && y.Field<int>("ResourceID") == resourceID && y.Field<int>("PreferenceID") == x.Field<int>("RowID")) != null)
+						else if (tblRolePermissions.AsEnumerable().FirstOrDefault((DataRow y) => y.Field<int>("RoleID") == intRoleID && y.Field<int>("ResourceID") == resourceID && y.Field<int>("PreferenceID") == x.Field<int>("RowID")) != null)
 						{
 							lista.Add(x.Field<string>("Name"));
 						}
