@@ -1883,12 +1883,12 @@ namespace GardeZo
 
 		public string GetSetupSystemValue(string Key, string DefaultValue, bool refresh = false)
 		{
-			string calleDorSystemParameter = GetCALLEDORSystemParameter(Key, refresh);
-			if (calleDorSystemParameter == null)
+			string strConfigValue = GetCALLEDORSystemParameter(Key, refresh);
+			if (strConfigValue == null)
 			{
 				return DefaultValue;
 			}
-			return calleDorSystemParameter;
+			return strConfigValue;
 		}
 
 		public string GetGLOBALSetupSystemValue(string Key, string DefaultValue)
