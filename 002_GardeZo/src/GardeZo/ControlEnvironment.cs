@@ -1433,9 +1433,9 @@ namespace GardeZo
 				cb.Properties.Items.Clear();
 				while (sqlDataReader.Read())
 				{
-					string text = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
-					string text2 = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
-					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
+					string strDescription = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
+					string strDescriptionExt = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
+					cb.Properties.Items.Add(new ComboInfo(strDescription, strDescriptionExt, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
 				sqlConnection.Close();
@@ -1465,9 +1465,9 @@ namespace GardeZo
 				cb.Properties.Items.Clear();
 				while (sqlDataReader.Read())
 				{
-					string text = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
-					string text2 = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
-					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
+					string strDescription = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
+					string strDescriptionExt = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
+					cb.Properties.Items.Add(new ComboInfo(strDescription, strDescriptionExt, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
 				sqlConnection.Close();
@@ -1496,9 +1496,9 @@ namespace GardeZo
 				cb.Properties.Items.Clear();
 				while (sqlDataReader.Read())
 				{
-					string text = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
-					string text2 = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
-					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
+					string strDescription = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
+					string strDescriptionExt = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
+					cb.Properties.Items.Add(new ComboInfo(strDescription, strDescriptionExt, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
 				sqlConnection.Close();
@@ -1527,9 +1527,9 @@ namespace GardeZo
 				cb.Properties.Items.Clear();
 				while (sqlDataReader.Read())
 				{
-					string text = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
-					string text2 = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
-					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
+					string strDescription = ((sqlDataReader["Description"] != DBNull.Value) ? ((string)sqlDataReader["Description"]) : "");
+					string strDescriptionExt = ((sqlDataReader["ExtDescription"] != DBNull.Value) ? ((string)sqlDataReader["ExtDescription"]) : "");
+					cb.Properties.Items.Add(new ComboInfo(strDescription, strDescriptionExt, (int)sqlDataReader["RowID"], (int)sqlDataReader["DisplayID"], ReturnStringType));
 				}
 				sqlDataReader.Close();
 				sqlConnection.Close();
@@ -1576,9 +1576,9 @@ namespace GardeZo
 				cb.Properties.Items.Clear();
 				while (sqlDataReader.Read())
 				{
-					string text = ((sqlDataReader[Description] != DBNull.Value) ? ((string)sqlDataReader[Description]) : "");
-					string text2 = ((sqlDataReader[ExtDescription] != DBNull.Value) ? ((string)sqlDataReader[ExtDescription]) : "");
-					cb.Properties.Items.Add(new ComboInfo(text, text2, (int)sqlDataReader[RowID], (int)sqlDataReader[DisplayID], ReturnStringType));
+					string strDescription = ((sqlDataReader[Description] != DBNull.Value) ? ((string)sqlDataReader[Description]) : "");
+					string strDescriptionExt = ((sqlDataReader[ExtDescription] != DBNull.Value) ? ((string)sqlDataReader[ExtDescription]) : "");
+					cb.Properties.Items.Add(new ComboInfo(strDescription, strDescriptionExt, (int)sqlDataReader[RowID], (int)sqlDataReader[DisplayID], ReturnStringType));
 				}
 				sqlDataReader.Close();
 				sqlConnection.Close();
