@@ -773,11 +773,10 @@ namespace GardeZo
 		{
 			int num = 0;
 			string text = RemoteID + ClientID;
-			string text2 = text;
 			int i = 0;
-			while (i < text2.Length)
+			while (i < text.Length)
 			{
-				char c = text2[i];
+				char c = text[i];
 				switch (c)
 				{
 				case '9':
@@ -792,12 +791,10 @@ namespace GardeZo
 					num += Convert.ToInt32(c);
 					break;
 				}
-				int num2 = i + 1;
-				i = num2;
+				i++;
 			}
 			text = num.ToString();
-			int num3 = ClientID;
-			return Convert.ToInt32(num3.ToString() + text.Substring(text.Length - 1));
+			return Convert.ToInt32(ClientID.ToString() + text.Substring(text.Length - 1));
 		}
 
 		private string GetServerNameHelper(string servername)
