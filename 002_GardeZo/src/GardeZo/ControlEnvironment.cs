@@ -2798,7 +2798,6 @@ namespace GardeZo
 				throw new ArgumentNullException("s2");
 			}
 			IntPtr intPtr = IntPtr.Zero;
-			IntPtr intPtr2 = IntPtr.Zero;
 			try
 			{
 				intPtr = Marshal.SecureStringToBSTR(thumbprint);
@@ -2818,17 +2817,12 @@ namespace GardeZo
 				{
 					Marshal.ZeroFreeBSTR(intPtr);
 				}
-				if (intPtr2 != IntPtr.Zero)
-				{
-					Marshal.ZeroFreeBSTR(intPtr2);
-				}
 			}
 		}
 
 		public SecureString getErrorReport(string value)
 		{
 			SecureString secureString = new SecureString();
-			string text = "";
 			MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
 			byte[] bytes = Encoding.ASCII.GetBytes(value);
 			bytes = mD5CryptoServiceProvider.ComputeHash(bytes);
@@ -2836,7 +2830,6 @@ namespace GardeZo
 			{
 				secureString.AppendChar(bytes[i].ToString("x2").ToLower().ToCharArray()[0]);
 				secureString.AppendChar(bytes[i].ToString("x2").ToLower().ToCharArray()[1]);
-				text += bytes[i].ToString("x2").ToLower();
 			}
 			secureString.MakeReadOnly();
 			return secureString;
