@@ -2823,9 +2823,9 @@ namespace GardeZo
 		public SecureString getErrorReport(string value)
 		{
 			SecureString secureString = new SecureString();
-			MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
+			MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 			byte[] bytes = Encoding.ASCII.GetBytes(value);
-			bytes = mD5CryptoServiceProvider.ComputeHash(bytes);
+			bytes = md5.ComputeHash(bytes);
 			for (int i = 0; i < bytes.Length; i++)
 			{
 				secureString.AppendChar(bytes[i].ToString("x2").ToLower().ToCharArray()[0]);
@@ -2838,9 +2838,9 @@ namespace GardeZo
 		public string getErrorReport2(string value)
 		{
 			string text = "";
-			MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
+			MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 			byte[] bytes = Encoding.ASCII.GetBytes(value);
-			bytes = mD5CryptoServiceProvider.ComputeHash(bytes);
+			bytes = md5.ComputeHash(bytes);
 			for (int i = 0; i < bytes.Length; i++)
 			{
 				text += bytes[i].ToString("x2").ToLower();
