@@ -1675,7 +1675,7 @@ namespace GardeZo
 			if (showWait && control != null)
 			{
 				ParameterizedThreadStart start = FillDataSetAsync;
-				Thread obj = new Thread(start)
+				Thread thread = new Thread(start)
 				{
 					IsBackground = true
 				};
@@ -1686,8 +1686,7 @@ namespace GardeZo
 				list.Add(dset);
 				list.Add(target);
 				list.Add(control);
-				object parameter = list;
-				obj.Start(parameter);
+				thread.Start(list);
 			}
 		}
 
@@ -2856,8 +2855,7 @@ namespace GardeZo
 				{
 					return false;
 				}
-				GridControl[] array = grids;
-				foreach (GridControl grid in array)
+				foreach (GridControl grid in grids)
 				{
 					if (grid == null || grid.Views.Count == 0)
 					{
@@ -2891,8 +2889,7 @@ namespace GardeZo
 				{
 					return false;
 				}
-				GridControl[] array = grids;
-				foreach (GridControl grid in array)
+				foreach (GridControl grid in grids)
 				{
 					if (grid == null || grid.Views.Count == 0)
 					{
@@ -2922,8 +2919,7 @@ namespace GardeZo
 		{
 			try
 			{
-				GridControl[] array = grids;
-				foreach (GridControl grid in array)
+				foreach (GridControl grid in grids)
 				{
 					if (grid == null || grid.Views.Count == 0)
 					{
@@ -2957,8 +2953,7 @@ namespace GardeZo
 		{
 			try
 			{
-				GridControl[] array = grids;
-				foreach (GridControl grid in array)
+				foreach (GridControl grid in grids)
 				{
 					if (grid == null || grid.Views.Count == 0)
 					{
