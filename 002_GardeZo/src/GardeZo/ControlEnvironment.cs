@@ -3077,14 +3077,13 @@ namespace GardeZo
 				{
 					spellChecker = new SpellChecker();
 				}
-				string text = "";
-				text = ((LanguageID != 1) ? "en-CA" : "fr-CA");
-				CultureInfo cultureInfo = new CultureInfo(text);
+				string strCultureName = ((LanguageID != 1) ? "en-CA" : "fr-CA");
+				CultureInfo cultureInfo = new CultureInfo(strCultureName);
 				spellChecker.Culture = cultureInfo;
-				string text2 = text.Replace('-', '_');
-				string dictionaryPath = $"{Application.StartupPath}\\Dictionaries\\{text2}\\{text2}.dic";
-				string dictionaryPath2 = $"{Application.StartupPath}\\Dictionaries\\{text2}\\Custom.dic";
-				string grammarPath = $"{Application.StartupPath}\\Dictionaries\\{text2}\\{text2}.aff";
+				string strDictionaryName = strCultureName.Replace('-', '_');
+				string dictionaryPath = $"{Application.StartupPath}\\Dictionaries\\{strDictionaryName}\\{strDictionaryName}.dic";
+				string customDictionaryPath = $"{Application.StartupPath}\\Dictionaries\\{strDictionaryName}\\Custom.dic";
+				string grammarPath = $"{Application.StartupPath}\\Dictionaries\\{strDictionaryName}\\{strDictionaryName}.aff";
 				HunspellDictionary hunspellDictionary = new HunspellDictionary
 				{
 					DictionaryPath = dictionaryPath,
@@ -3094,7 +3093,7 @@ namespace GardeZo
 				sharedDictionaryStorage.Dictionaries.Clear();
 				SpellCheckerCustomDictionary spellCheckerCustomDictionary = new SpellCheckerCustomDictionary
 				{
-					DictionaryPath = dictionaryPath2,
+					DictionaryPath = customDictionaryPath,
 					Culture = cultureInfo
 				};
 				sharedDictionaryStorage.Dictionaries.Add(spellCheckerCustomDictionary);
