@@ -3216,7 +3216,7 @@ namespace GardeZo
 			try
 			{
 				DataTable tables;
-				DataTable dataTable;
+				DataTable columns;
 				using (SqlConnection sqlConnection = GetSQLConnection())
 				{
 					if (sqlConnection.State == ConnectionState.Closed)
@@ -3240,24 +3240,24 @@ namespace GardeZo
 						{
 							sqlDataAdapter2.Fill(dataSet);
 						}
-						dataTable = dataSet.Tables[0];
+						columns = dataSet.Tables[0];
 					}
 				}
 				object scalar = GetScalar("SELECT ISNULL(MAX(DISPLAYID), 0) + 1 FROM CALLEDOR_Setup_DualID_Component WHERE [Type] = -5");
 				ExecuteSQL("INSERT INTO CALLEDOR_Setup_DualID_Component (Type, LanguageID2, DisplayID, Description, IsActive, ExtDescription, CMAccountNo) VALUES (-5, 0, " + scalar?.ToString() + ", @LanguageName, 1, @LanguageName, " + CMAccountNo + ")", new SqlParameter[1] { new SqlParameter("@LanguageName", languageName ?? string.Empty) });
-				dataTable.AsEnumerable().Where((DataRow column) => column.Field<string>("COLUMN_NAME").ToLower() == "languageid" || column.Field<string>("COLUMN_NAME").ToLower() == "languageid2").ToList()
+				columns.AsEnumerable().Where((DataRow column) => column.Field<string>("COLUMN_NAME").ToLower() == "languageid" || column.Field<string>("COLUMN_NAME").ToLower() == "languageid2").ToList()
 					.ForEach(delegate(DataRow column)
 					{
-						string text = column.Field<string>("TABLE_NAME").Replace("'", "''");
-						string text2 = column.Field<string>("COLUMN_NAME").Replace("'", "''");
-						if (tables.AsEnumerable().Where((DataRow t) => t.Field<string>("name") == column.Field<string>("TABLE_NAME")).Count() > 0 && (text.StartsWith("CALLEDOR_") || text.StartsWith("EXWEB_")))
+						string strTableName = column.Field<string>("TABLE_NAME").Replace("'", "''");
+						string strColumnName = column.Field<string>("COLUMN_NAME").Replace("'", "''");
+						if (tables.AsEnumerable().Where((DataRow t) => t.Field<string>("name") == column.Field<string>("TABLE_NAME")).Count() > 0 && (strTableName.StartsWith("CALLEDOR_") || strTableName.StartsWith("EXWEB_")))
 						{
-							string text3 = "select @query = 'select ' + @cols + ' INTO #TMP from [" + text + "] where " + text2 + " = 0 UPDATE #TMP SET " + text2 + " = " + scalar?.ToString() + " INSERT INTO [" + text + "](' + @cols + ') SELECT * FROM #TMP DROP TABLE #TMP'";
-							if (text.Contains("Setup_DualID_Component"))
+							string strQuery = "select @query = 'select ' + @cols + ' INTO #TMP from [" + strTableName + "] where " + strColumnName + " = 0 UPDATE #TMP SET " + strColumnName + " = " + scalar?.ToString() + " INSERT INTO [" + strTableName + "](' + @cols + ') SELECT * FROM #TMP DROP TABLE #TMP'";
+							if (strTableName.Contains("Setup_DualID_Component"))
 							{
-								text3 = "select @query = 'select ' + @cols + ' INTO #TMP from [" + text + "] where " + text2 + " = 0 and [Type] >= 0 UPDATE #TMP SET " + text2 + " = " + scalar?.ToString() + " INSERT INTO [" + text + "](' + @cols + ') SELECT * FROM #TMP DROP TABLE #TMP'";
+								strQuery = "select @query = 'select ' + @cols + ' INTO #TMP from [" + strTableName + "] where " + strColumnName + " = 0 and [Type] >= 0 UPDATE #TMP SET " + strColumnName + " = " + scalar?.ToString() + " INSERT INTO [" + strTableName + "](' + @cols + ') SELECT * FROM #TMP DROP TABLE #TMP'";
 							}
-							ExecuteSQL("declare @cols varchar(max), @query varchar(max)" + "SELECT  @cols = STUFF    (        (" + "             SELECT DISTINCT '], [' + name" + "            FROM sys.columns" + "            where object_id = (" + "                select top 1 object_id from sys.objects" + "                where name = '" + text + "'" + "            )" + "            and name not in ('RowID', 'DateCreated', 'DateModified', 'UserID')" + "            FOR XML PATH('')" + "        ), 1, 2, ''" + "    ) + ']' " + text3 + " exec (@query)");
+							ExecuteSQL("declare @cols varchar(max), @query varchar(max)" + "SELECT  @cols = STUFF    (        (" + "             SELECT DISTINCT '], [' + name" + "            FROM sys.columns" + "            where object_id = (" + "                select top 1 object_id from sys.objects" + "                where name = '" + strTableName + "'" + "            )" + "            and name not in ('RowID', 'DateCreated', 'DateModified', 'UserID')" + "            FOR XML PATH('')" + "        ), 1, 2, ''" + "    ) + ']' " + strQuery + " exec (@query)");
 						}
 					});
 				return true;
