@@ -2402,14 +2402,14 @@ namespace GardeZo
 				if (cols == null)
 				{
 					cols = new string[dataSet.Tables["Data"].Columns.Count];
-					for (int num = 0; num < dataSet.Tables["Data"].Columns.Count; num++)
+					for (int i = 0; i < dataSet.Tables["Data"].Columns.Count; i++)
 					{
-						cols[num] = dataSet.Tables["Data"].Columns[num].ColumnName;
+						cols[i] = dataSet.Tables["Data"].Columns[i].ColumnName;
 					}
 				}
-				for (int num2 = 0; num2 < cols.Length; num2++)
+				for (int j = 0; j < cols.Length; j++)
 				{
-					columns.Add(new DevExpress.XtraEditors.Controls.LookUpColumnInfo(cols[num2], 0));
+					columns.Add(new DevExpress.XtraEditors.Controls.LookUpColumnInfo(cols[j], 0));
 				}
 				le.Properties.DisplayMember = DisplayColumn;
 				le.Properties.ValueMember = ValueColumn;
