@@ -1393,17 +1393,17 @@ namespace GardeZo
 
 		public static void CloneProperties(object from, object to)
 		{
-			List<PropertyInfo> list = new List<PropertyInfo>(from.GetType().GetProperties());
-			List<PropertyInfo> list2 = new List<PropertyInfo>(to.GetType().GetProperties());
-			foreach (PropertyInfo item in list)
+			List<PropertyInfo> fromProperties = new List<PropertyInfo>(from.GetType().GetProperties());
+			List<PropertyInfo> toProperties = new List<PropertyInfo>(to.GetType().GetProperties());
+			foreach (PropertyInfo fromProperty in fromProperties)
 			{
 				try
 				{
-					foreach (PropertyInfo item2 in list2)
+					foreach (PropertyInfo toProperty in toProperties)
 					{
-						if (item.Name == item2.Name)
+						if (fromProperty.Name == toProperty.Name)
 						{
-							item2.SetValue(to, item.GetValue(from, null), null);
+							toProperty.SetValue(to, fromProperty.GetValue(from, null), null);
 						}
 					}
 				}
