@@ -771,7 +771,7 @@ namespace GardeZo
 
 		private int GenerateRemoteClientID()
 		{
-			int num = 0;
+			int intSum = 0;
 			string text = RemoteID + ClientID;
 			int i = 0;
 			while (i < text.Length)
@@ -788,12 +788,12 @@ namespace GardeZo
 				case '3':
 				case '2':
 				case '1':
-					num += Convert.ToInt32(c);
+					intSum += Convert.ToInt32(c);
 					break;
 				}
 				i++;
 			}
-			text = num.ToString();
+			text = intSum.ToString();
 			return Convert.ToInt32(ClientID.ToString() + text.Substring(text.Length - 1));
 		}
 
