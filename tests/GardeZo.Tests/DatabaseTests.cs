@@ -66,6 +66,8 @@ namespace GardeZo.Tests
         {
             Panel control = new Panel { Size = new Size(400, 300) };
             new Form().Controls.Add(control);
+            // A handle, as a shown control has: the worker's hide is then marshalled to this thread.
+            Assert.NotEqual(IntPtr.Zero, control.Handle);
             SqlDataAdapter adapter = new SqlDataAdapter(new SqlCommand("select 1"));
             LoadingPanel panel = null;
 
@@ -75,6 +77,7 @@ namespace GardeZo.Tests
                 panel = Assert.IsType<LoadingPanel>(control.Tag);
                 Assert.Same(control, panel.Parent);
                 Assert.Equal(new Point(200 - panel.Controls[0].Width / 2, 150 - panel.Controls[0].Height / 2), panel.Location);
+                Assert.True(Dialogs.Pump(() => panel.IsDisposed));
             }, 1);
 
             Assert.Single(shown);
