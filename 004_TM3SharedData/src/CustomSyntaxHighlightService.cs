@@ -238,33 +238,33 @@ namespace TM3SharedData
                     {
                         m.WaitOne();
                     }
-                    if (t != null && t.IsAlive)
+                    if (passThread != null && passThread.IsAlive)
                     {
-                        t.Abort();
+                        passThread.Abort();
                     }
-                    if (t != null && t.IsAlive)
+                    if (passThread != null && passThread.IsAlive)
                     {
-                        t.Interrupt();
+                        passThread.Interrupt();
                     }
-                    if (t != null && t.IsAlive)
+                    if (passThread != null && passThread.IsAlive)
                     {
                         return;
                     }
 
-                    while (t != null && t.IsAlive)
+                    while (passThread != null && passThread.IsAlive)
                     {
                         Thread.Sleep(250);
                     }
 
-                    t = new Thread(ExecuteT);
-                    t.TrySetApartmentState(ApartmentState.STA);
-                    t.IsBackground = true;
-                    t.Priority = ThreadPriority.Lowest;
-                    t.Start();
+                    passThread = new Thread(ExecuteT);
+                    passThread.TrySetApartmentState(ApartmentState.STA);
+                    passThread.IsBackground = true;
+                    passThread.Priority = ThreadPriority.Lowest;
+                    passThread.Start();
 
                     // Waiting here keeps the mutex held until the worker has parsed and applied
                     // its tokens.
-                    while (t != null && t.IsAlive)
+                    while (passThread != null && passThread.IsAlive)
                     {
                         Thread.Sleep(250);
                     }
@@ -284,10 +284,10 @@ namespace TM3SharedData
             }
         }
 
-        Thread t;
-        Thread tw;
-        bool twPending;
-        readonly object twLock = new object();
+        Thread passThread;
+        Thread waiterThread;
+        bool passPending;
+        readonly object waiterLock = new object();
         /// <summary>
         /// At most one waiter thread exists at a time. Calls made while it is alive are remembered
         /// as one, and it runs one more pass for them when its pass ends, so rapid typing does not
@@ -301,17 +301,17 @@ namespace TM3SharedData
                 {
                     return;
                 }
-                lock (twLock)
+                lock (waiterLock)
                 {
-                    if (tw != null && tw.IsAlive)
+                    if (waiterThread != null && waiterThread.IsAlive)
                     {
-                        twPending = true;
+                        passPending = true;
                         return;
                     }
-                    tw = new Thread(ExecutePasses);
-                    tw.IsBackground = true;
-                    tw.TrySetApartmentState(ApartmentState.MTA);
-                    tw.Start();
+                    waiterThread = new Thread(ExecutePasses);
+                    waiterThread.IsBackground = true;
+                    waiterThread.TrySetApartmentState(ApartmentState.MTA);
+                    waiterThread.Start();
                 }
             }
             catch
@@ -325,13 +325,13 @@ namespace TM3SharedData
             while (again)
             {
                 ExecuteW();
-                lock (twLock)
+                lock (waiterLock)
                 {
-                    again = twPending;
-                    twPending = false;
+                    again = passPending;
+                    passPending = false;
                     if (!again)
                     {
-                        tw = null;
+                        waiterThread = null;
                     }
                 }
             }
