@@ -226,17 +226,17 @@ namespace TM3SharedData
                 {
                     return;
                 }
-                bool res;
-                Mutex m = null;
+                bool createdNew;
+                Mutex mutex = null;
                 try
                 {
                     // The named mutex is shared with anything else opening the same name, so only
                     // one highlighting pass runs at a time. If the mutex already existed, this
                     // call waits for it.
-                    m = new Mutex(true, "UniqueTM3SYNTAXMutex", out res);
-                    if (!res)
+                    mutex = new Mutex(true, "UniqueTM3SYNTAXMutex", out createdNew);
+                    if (!createdNew)
                     {
-                        m.WaitOne();
+                        mutex.WaitOne();
                     }
                     if (passThread != null && passThread.IsAlive)
                     {
@@ -272,10 +272,10 @@ namespace TM3SharedData
                 catch (Exception)
                 {
                 }
-                if (m != null)
+                if (mutex != null)
                 {
-                    m.ReleaseMutex();
-                    m.Dispose();
+                    mutex.ReleaseMutex();
+                    mutex.Dispose();
                 }
 
             }
