@@ -197,12 +197,12 @@ namespace TM3SharedData
                 }
                 int i = 1;
                 long longByteCountTr = longByteCount;
-                int intSuffixLength = 0;
+                int intPartCount = 0;
                 // Counts how many parts the split will produce, which is the number of rows the
                 // next loop adds: 10 bytes at 4 per part gives 3.
                 while (longByteCountTr > 0)
                 {
-                    intSuffixLength = intSuffixLength + 1;
+                    intPartCount = intPartCount + 1;
                     longByteCountTr = longByteCountTr - longFileSplitSize;
                 }
                 longByteCountTr = longByteCount;
@@ -212,11 +212,11 @@ namespace TM3SharedData
                     DataRow dr = dtFiles.NewRow();
                     // The part number is padded to the digit count of the total part count, so 12
                     // parts give names ending _01 to _12 and they sort in order.
-                    string suffix = i.ToString().PadLeft(intSuffixLength.ToString().Length, Convert.ToChar("0"));
+                    string suffix = i.ToString().PadLeft(intPartCount.ToString().Length, Convert.ToChar("0"));
                     // Each name also carries the total part count in brackets, so with StartsWith
                     // "q" and 3 parts the first file is "q_1(3)" plus the source extension, placed
                     // in ResutDirectory.
-                    dr["FileName"] = strResultsDirectory + "\\" + strStartsWith + "_" + suffix + "("+ intSuffixLength.ToString().Trim() + ")" + strExtension;
+                    dr["FileName"] = strResultsDirectory + "\\" + strStartsWith + "_" + suffix + "("+ intPartCount.ToString().Trim() + ")" + strExtension;
                     i++;
                     // Only the last part can be shorter than the split size; every other row gets
                     // the full size.
