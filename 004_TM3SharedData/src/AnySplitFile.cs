@@ -196,18 +196,18 @@ namespace TM3SharedData
                     longFileSplitSize = longCount;
                 }
                 int i = 1;
-                long longByteCountTr = longByteCount;
+                long longBytesLeft = longByteCount;
                 int intPartCount = 0;
                 // Counts how many parts the split will produce, which is the number of rows the
                 // next loop adds: 10 bytes at 4 per part gives 3.
-                while (longByteCountTr > 0)
+                while (longBytesLeft > 0)
                 {
                     intPartCount = intPartCount + 1;
-                    longByteCountTr = longByteCountTr - longFileSplitSize;
+                    longBytesLeft = longBytesLeft - longFileSplitSize;
                 }
-                longByteCountTr = longByteCount;
+                longBytesLeft = longByteCount;
                 dtFiles.Rows.Clear();
-                while(longByteCountTr > 0)
+                while(longBytesLeft > 0)
                 {
                     DataRow dr = dtFiles.NewRow();
                     // The part number is padded to the digit count of the total part count, so 12
@@ -220,16 +220,16 @@ namespace TM3SharedData
                     i++;
                     // Only the last part can be shorter than the split size; every other row gets
                     // the full size.
-                    if (longByteCountTr <= longFileSplitSize)
+                    if (longBytesLeft <= longFileSplitSize)
                     {
-                        dr["NoBytes"] = longByteCountTr.ToString();
+                        dr["NoBytes"] = longBytesLeft.ToString();
                     }
                     else
                     {
                         dr["NoBytes"] = longFileSplitSize.ToString();
 
                     }
-                    longByteCountTr = longByteCountTr - longFileSplitSize; 
+                    longBytesLeft = longBytesLeft - longFileSplitSize; 
                     dtFiles.Rows.Add(dr);
                 }
             }
