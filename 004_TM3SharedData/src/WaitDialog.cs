@@ -15,16 +15,16 @@ namespace TM3SharedData
             // Any existing Tag, not only a panel, blocks the overlay so that Tag is never
             // overwritten.
             if(control.Tag != null) return;
-            LoadingPanel temp =  new LoadingPanel();
-            control.Tag = temp;
-            temp.TopLevel = false;
+            LoadingPanel panel =  new LoadingPanel();
+            control.Tag = panel;
+            panel.TopLevel = false;
             // The panel takes the size of its first child, which is the part that gets centred.
-            temp.Size = temp.Controls[0].Size;
-            temp.Parent = control;
+            panel.Size = panel.Controls[0].Size;
+            panel.Parent = control;
             // These handlers are never removed on hide, so they run again after each later show.
             control.LocationChanged += control_LocationChanged;
             control.SizeChanged += control_SizeChanged;
-            temp.Show();
+            panel.Show();
             Relocate(control);
         }
 
@@ -54,8 +54,8 @@ namespace TM3SharedData
         {
             if (control != null && control.Tag != null && control.Tag.GetType() == typeof(LoadingPanel))
             {
-                LoadingPanel temp = control.Tag as LoadingPanel;
-                temp.Dispose();
+                LoadingPanel panel = control.Tag as LoadingPanel;
+                panel.Dispose();
                 control.Tag = null;
             }
         }
@@ -64,12 +64,12 @@ namespace TM3SharedData
         {
             if (control != null && control.Tag != null && control.Tag.GetType() == typeof(LoadingPanel))
             {
-                LoadingPanel temp = control.Tag as LoadingPanel;
+                LoadingPanel panel = control.Tag as LoadingPanel;
                 // Centre of parent minus half the child: a 400x300 parent and 100x50 child give
                 // (150, 125).
-                if(temp.Parent != null && temp.Controls[0] != null)
-                    temp.Location = new Point(temp.Parent.Width / 2 - temp.Controls[0].Width / 2, 
-                                                temp.Parent.Height / 2 - temp.Controls[0].Height / 2);
+                if(panel.Parent != null && panel.Controls[0] != null)
+                    panel.Location = new Point(panel.Parent.Width / 2 - panel.Controls[0].Width / 2, 
+                                                panel.Parent.Height / 2 - panel.Controls[0].Height / 2);
             }
         }
     }
