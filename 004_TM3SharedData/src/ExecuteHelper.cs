@@ -374,7 +374,7 @@ namespace TM3SharedData
     /// queries 200000. Connection types that do not start with FIX or DEL get 100000. Smaller
     /// FIX/DEL files keep 200000; larger ones are sized from a sample of their lines.
     /// </summary>
-    private int AdjustReadChuckSize(TMQLParser TMQLStatement)
+    private int AdjustReadChunkSize(TMQLParser TMQLStatement)
     {
       if(TMQLStatement.Connection.IsSQL)
       {
@@ -529,7 +529,7 @@ namespace TM3SharedData
             if (TMQLStatement.CommandParsed.Command == "SELECT")
             {
               //Adjust Readchunk size according to File
-              ReadChunkSize = AdjustReadChuckSize(TMQLStatement);
+              ReadChunkSize = AdjustReadChunkSize(TMQLStatement);
             }
 
             // The basic constructors set no spin editors, so From and To keep their values.
