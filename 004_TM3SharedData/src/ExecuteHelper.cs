@@ -1273,9 +1273,9 @@ namespace TM3SharedData
       // showing the results.
       try //Setting the columns read only can cause a crash when the user tries to edit.
       {
-        foreach (GridColumn gc2 in ((GridView)gc.DefaultView).Columns)
+        foreach (GridColumn column in ((GridView)gc.DefaultView).Columns)
         {
-          gc2.OptionsColumn.ReadOnly = true;
+          column.OptionsColumn.ReadOnly = true;
         }
       }
       catch
