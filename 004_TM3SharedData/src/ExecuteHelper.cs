@@ -1126,17 +1126,17 @@ namespace TM3SharedData
                 if (TMQLExec.Statistics.LinesProcessed > ReadChunkSize)
                 {
                   TotalRecords = TMQLExec.Statistics.LinesProcessed;
-                  ((RepositoryItemSpinEdit)((BarEditItem)spinTo).Edit).MaxValue = (decimal)TotalRecords;
+                  ((RepositoryItemSpinEdit)((BarEditItem)spinTo).Edit).MaxValue = TotalRecords;
                   ((RepositoryItemSpinEdit)((BarEditItem)spinTo).Edit).MinValue = 1;
-                  ((RepositoryItemSpinEdit)((BarEditItem)spinFrom).Edit).MaxValue = (decimal)TotalRecords;
+                  ((RepositoryItemSpinEdit)((BarEditItem)spinFrom).Edit).MaxValue = TotalRecords;
                   ((RepositoryItemSpinEdit)((BarEditItem)spinFrom).Edit).MinValue = 1;
                 }
                 else
                 {
                   TotalRecords = -1;
-                  ((RepositoryItemSpinEdit)((BarEditItem)spinTo).Edit).MaxValue = (decimal)TotalRecords; 
+                  ((RepositoryItemSpinEdit)((BarEditItem)spinTo).Edit).MaxValue = TotalRecords; 
                   ((RepositoryItemSpinEdit)((BarEditItem)spinTo).Edit).MinValue = 1; 
-                  ((RepositoryItemSpinEdit)((BarEditItem)spinFrom).Edit).MaxValue = (decimal)TotalRecords; 
+                  ((RepositoryItemSpinEdit)((BarEditItem)spinFrom).Edit).MaxValue = TotalRecords; 
                   ((RepositoryItemSpinEdit)((BarEditItem)spinFrom).Edit).MinValue = 1; 
                 } 
               }
@@ -1292,7 +1292,7 @@ namespace TM3SharedData
     /// </summary>
     private void DisplayStatistics()
     {
-      if (propStatistics == null || ((Control)propStatistics).IsDisposed)
+      if (propStatistics == null || propStatistics.IsDisposed)
       {
         return;
       }
