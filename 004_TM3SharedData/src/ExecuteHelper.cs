@@ -409,20 +409,20 @@ namespace TM3SharedData
         int lineCount = 0;
 
         string line = "";
-        bool condition = true;
+        bool keepSampling = true;
         StreamReader sr = new StreamReader(TMQLStatement.Connection.ConnectionString, System.Text.Encoding.Default);
         line = sr.ReadLine();
         
         // Samples at most 10000 lines or about 2000000 characters, whichever comes first.
         // line.Length counts characters, not encoded bytes, and it leaves out line terminators.
-        while ((line != null) & (condition))
+        while ((line != null) & (keepSampling))
         {
           totalBytes = totalBytes + line.Length;
           lineCount++;
 
           if ((lineCount >= 10000) || (totalBytes >= 2000000))
           {
-            condition = false;
+            keepSampling = false;
           }
 
           line = sr.ReadLine();
@@ -1161,7 +1161,7 @@ namespace TM3SharedData
 
             if (TMQLStatement.CommandParsed.TMFJoin != null)
             {
-              bool condition = false;
+              bool rowDeleted = false;
 
               // Removes any row that already lists the join's output file, then adds it again with
               // its current size. This keeps the file listed once.
@@ -1169,13 +1169,13 @@ namespace TM3SharedData
               {
                 if (dr[0].ToString().Trim() == TMQLStatement.CommandParsed.TMFJoin.FileName.Trim())
                 {
-                  condition = true;
+                  rowDeleted = true;
                   dr.Delete();
                   break;
                 }
               }
 
-              if (condition == true)
+              if (rowDeleted == true)
               {
                 TMQLStatement.CommandParsed.TMFJoin.ResultFiles.AcceptChanges();
               }
