@@ -17,7 +17,7 @@ namespace TM3SharedData
     {
         public GardeZo.ControlEnvironment ControlsEnvironment;
 
-        private List<URPPermission> UPRPermissions = new List<URPPermission>();
+        private List<URPPermission> URPPermissions = new List<URPPermission>();
 
         /// <summary>
         /// Runs the load on a background STA thread so the UI stays responsive; after is then
@@ -60,7 +60,7 @@ namespace TM3SharedData
                 toInvoke.Invoke(del, new object[] { toInvoke, list });
                 return;
             }
-            UPRPermissions = list;
+            URPPermissions = list;
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace TM3SharedData
                 return null;
             }
 
-            var UPRPermissions = new List<URPPermission>();
+            var URPPermissions = new List<URPPermission>();
 
             SqlConnection cnPerm = null;
             SqlCommand cmPerm = null;
@@ -108,7 +108,7 @@ namespace TM3SharedData
                         // entries added before it are kept.
                         Item.ProcessID = Convert.ToInt32(ProcID);
                         Item.UserID = ControlsEnvironment.UserID;
-                        UPRPermissions.Add(Item);
+                        URPPermissions.Add(Item);
                     }
                     // Only the first matching row is read.
                     break;
@@ -144,8 +144,8 @@ namespace TM3SharedData
             }
 
             // Replaces the list used by IsProcessEnabled, even when the load failed.
-            SetList(null, UPRPermissions);
-            return UPRPermissions;
+            SetList(null, URPPermissions);
+            return URPPermissions;
 
         } // RetrievePermissions
 
@@ -156,7 +156,7 @@ namespace TM3SharedData
         {
             // False until a load has stored a list containing the ID.
             bool Enabled = false;
-            foreach(URPPermission Item in UPRPermissions)
+            foreach(URPPermission Item in URPPermissions)
             {
                 if(Item.ProcessID == INProcessID)
                 {
